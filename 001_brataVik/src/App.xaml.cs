@@ -17,10 +17,15 @@ using System.Reflection;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using brataVik.Helpers;
 using brataVik.Services;
 using brataVik.Services.Interfaces;
 using brataVik.Views;
+using brataVik.Views.CreateChat;
+using brataVik.Views.EditChat;
+using brataVik.Views.Messages;
 using brataVik.Views.RegistrationLogin;
+using CarouselPage = brataVik.Views.RegistrationLogin.CarouselPage;
 
 namespace brataVik
 {
@@ -64,7 +69,8 @@ namespace brataVik
 
             // Reads the activity time saved in the application properties. If the key is missing,
             // TryGetValue yields false and the app starts a new session on the carousel.
-            var isInSessionProps = Current.Properties.TryGetValue("LastKnownAppActivityTime", out DateTime lastKnownAppActivityTime);
+            var isInSessionProps = Current.Properties.TryGetValue("LastKnownAppActivityTime", out var lastKnownAppActivity);
+            var lastKnownAppActivityTime = lastKnownAppActivity as DateTime? ?? DateTime.MinValue;
 
             if (isInSessionProps)
             {
@@ -128,6 +134,81 @@ namespace brataVik
         protected override IContainerExtension CreateContainerExtension()
         {
             return PrismContainerExtension.Current;
+        }
+
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            // AppSettings options, logging and the "hub" HTTP client come from a service collection.
+            LoadAdditionalServices();
+
+            containerRegistry.RegisterInstance(LoggingHelper.Log());
+            containerRegistry.RegisterInstance(new Newtonsoft.Json.JsonSerializer());
+            containerRegistry.RegisterSingleton<IXamarinEssentials, XamarinEssentials>();
+            containerRegistry.RegisterSingleton<HubClient>();
+            containerRegistry.Register(typeof(IGenericRepository<>), typeof(GenericRepository<>));
+
+            // Singletons keep the state their callers share (session, menu, pending push, polling
+            // events); the device services come from the platform initializer.
+            containerRegistry.RegisterSingleton<SessionManager>();
+            containerRegistry.RegisterSingleton<IAppCenterEventService, AppCenterEventService>();
+            containerRegistry.RegisterSingleton<IAppLifecycleService, AppLifecycleService>();
+            containerRegistry.RegisterSingleton<IAssociatedCaseService, AssociatedCaseService>();
+            containerRegistry.RegisterSingleton<IAuthenticationService, AuthenticationService>();
+            containerRegistry.RegisterSingleton<IChatCommandService, ChatCommandService>();
+            containerRegistry.RegisterSingleton<IChatMessageHubService, ChatMessageHubService>();
+            containerRegistry.RegisterSingleton<IChatMessageService, ChatMessageService>();
+            containerRegistry.RegisterSingleton<IChatRoomContactsService, ChatRoomContactsService>();
+            containerRegistry.RegisterSingleton<IChatRoomHubService, ChatRoomHubService>();
+            containerRegistry.RegisterSingleton<IChatRoomInviteeService, ChatRoomInviteeService>();
+            containerRegistry.RegisterSingleton<IChatRoomService, ChatRoomService>();
+            containerRegistry.RegisterSingleton<IConfigurableAppSettingsService, ConfigurableAppSettingsService>();
+            containerRegistry.RegisterSingleton<IContactService, ContactService>();
+            containerRegistry.RegisterSingleton<IDataDeleter, DataDeleter>();
+            containerRegistry.RegisterSingleton<IDatabaseMaintenance, DatabaseMaintenance>();
+            containerRegistry.RegisterSingleton<IDateTimeService, DateTimeService>();
+            containerRegistry.RegisterSingleton<IDebugInfoService, DebugInfoService>();
+            containerRegistry.RegisterSingleton<IDialogService, DialogService>();
+            containerRegistry.RegisterSingleton<IDownloadService, DownloadService>();
+            containerRegistry.RegisterSingleton<IFlyoutMenuService, FlyoutMenuService>();
+            containerRegistry.RegisterSingleton<IHubApiService, HubApiService>();
+            containerRegistry.RegisterSingleton<IHubEndpointService, HubEndpointService>();
+            containerRegistry.RegisterSingleton<ILocalDatabaseService, LocalDatabaseService>();
+            containerRegistry.RegisterSingleton<IMessagesPageService, MessagesPageService>();
+            containerRegistry.RegisterSingleton<INotificationRegistrationService, NotificationRegistrationService>();
+            containerRegistry.RegisterSingleton<IPinService, PinService>();
+            containerRegistry.RegisterSingleton<IPushNotificationActionService, PushNotificationActionService>();
+            containerRegistry.RegisterSingleton<IRegistrationService, RegistrationService>();
+            containerRegistry.RegisterSingleton<ISecureStorageService, SecureStorageService>();
+            containerRegistry.RegisterSingleton<ITargetHostEnvironmentService, TargetHostEnvironmentService>();
+            containerRegistry.RegisterSingleton<IUserHubService, UserHubService>();
+            // Not a singleton: each one wraps the navigation service it is resolved with.
+            containerRegistry.Register<IAppNavigationService, AppNavigationService>();
+
+            containerRegistry.RegisterForNavigation<NavigationPage>();
+            containerRegistry.RegisterForNavigation<FlyoutMenuPage>();
+            containerRegistry.RegisterForNavigation<RoomsPage>();
+            containerRegistry.RegisterForNavigation<SelectHostPage>();
+            containerRegistry.RegisterForNavigation<AboutPage>();
+            containerRegistry.RegisterForNavigation<ProfilePage>();
+            containerRegistry.RegisterForNavigation<LicensesPage>();
+            containerRegistry.RegisterForNavigation<MessagesPage>();
+            containerRegistry.RegisterForNavigation<ChatCommandPage>();
+            containerRegistry.RegisterForNavigation<RoomDetailPage>();
+            containerRegistry.RegisterForNavigation<ChatRoomTitleEditPage>();
+            containerRegistry.RegisterForNavigation<RoomDetailContactsPage>();
+            containerRegistry.RegisterForNavigation<CreateChatPage>();
+            containerRegistry.RegisterForNavigation<AssociateCasePage>();
+            containerRegistry.RegisterForNavigation<CreateChatContactsPage>();
+            containerRegistry.RegisterForNavigation<CarouselPage>();
+            containerRegistry.RegisterForNavigation<LoginPage>();
+            containerRegistry.RegisterForNavigation<PreRegistrationPage>();
+            containerRegistry.RegisterForNavigation<VerificationCodePage>();
+            containerRegistry.RegisterForNavigation<RegistrationPage>();
+            containerRegistry.RegisterForNavigation<ConfirmationPage>();
+            containerRegistry.RegisterForNavigation<ForgotPasswordPage>();
+            containerRegistry.RegisterForNavigation<ResetPasswordPage>();
+            containerRegistry.RegisterForNavigation<PinEntryPage>();
+            containerRegistry.RegisterForNavigation<PinSetupPage>();
         }
 
         private void LoadAdditionalServices()
@@ -199,8 +280,8 @@ namespace brataVik
             await GetService.Resolve<Services.Interfaces.IDatabaseMaintenance>().CheckAndPerform();
 
             var sessionManager = GetService.Resolve<SessionManager>();
-            // Any logged-in or PIN-valid session is logged out on every resume, whatever the time
-            // spent in the background.
+            // A logged-in or PIN-valid session is checked on every resume; it is locked or logged
+            // out only when the time since the last activity is past the delays.
             if (sessionManager.CurrentSessionStateType == Enum.UserSessionStateType.LoggedIn ||
                 sessionManager.CurrentSessionStateType == Enum.UserSessionStateType.LoggedOutPinValid)
             {

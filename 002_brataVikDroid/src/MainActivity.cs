@@ -5,6 +5,7 @@ using Android.Content.PM;
 using Android.Gms.Extensions;
 using Android.Gms.Tasks;
 using Android.OS;
+using Android.Runtime;
 using Android.Views;
 using FFImageLoading.Forms.Platform;
 using Firebase;

@@ -8,7 +8,7 @@ namespace brataVik.Extensions
     /// <summary>
     /// Binding context resolver.
     /// </summary>
-    public class BindingContextResolver
+    public static class BindingContextResolver
     {
         /// <summary>
         /// Get typed binding context.
@@ -17,7 +17,7 @@ namespace brataVik.Extensions
         /// <param name="context">Context that was retrieved from Binding__Context.</param>
         /// <param name="logger">Logger.</param>
         /// <returns>Binding context, with automatic type casting applied.</returns>
-        public static T Resolve<T>(object context, ILogger logger)
+        public static T Resolve<T>(this object context, ILogger logger)
         {
             // The logger is checked first so the failure path below can always log before it
             // throws.

@@ -28,7 +28,7 @@ namespace brataVik.Helpers
         /// <param name="isUserInitiated">Whether the logout was initiated by the user.</param>
         /// <param name="logoutReason">The reason for the logout.</param>
         /// <returns>The task.</returns>
-        public static async Task ExecuteLogout(object sender, IAppNavigationService navigationService, IDataDeleter dataDeleter, INotificationRegistrationService notificationRegistrationService, bool isUserInitiated = false, string logoutReason = null)
+        public static async Task ExecuteLogout(this object sender, IAppNavigationService navigationService, IDataDeleter dataDeleter, INotificationRegistrationService notificationRegistrationService, bool isUserInitiated = false, string logoutReason = null)
         {
             Ensure.That(navigationService, nameof(navigationService)).IsNotNull();
             Ensure.That(dataDeleter, nameof(dataDeleter)).IsNotNull();

@@ -44,7 +44,7 @@ namespace brataVik.Helpers
         /// </summary>
         /// <param name="email">Address to validate.</param>
         /// <returns>Whether or not the address is valid.</returns>
-        public static bool IsValidEmailAddress(string email)
+        public static bool IsValidEmailAddress(this string email)
         {
             // The pattern is not anchored, so a match anywhere in the string counts as valid. A
             // null email makes IsMatch throw.

@@ -11,6 +11,7 @@ using brataVik.Services.Interfaces;
 using Microsoft.Extensions.Logging;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Contact = brataVik.Models.Contact;
 
 namespace brataVik.Services;
 

@@ -13,6 +13,7 @@ using Newtonsoft.Json;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using brataVik.Helpers;
+using Contact = brataVik.Models.Contact;
 
 namespace brataVik.Services
 {

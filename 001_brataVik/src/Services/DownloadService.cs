@@ -3,7 +3,6 @@ using System.IO;
 using System.Net.Http;
 using System.Threading.Tasks;
 using EnsureThat;
-using brataVik.DataModels;
 using brataVik.Helpers;
 using brataVik.Models;
 using brataVik.Services.Interfaces;

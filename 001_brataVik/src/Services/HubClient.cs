@@ -7,6 +7,7 @@ using System.Net.Http.Headers;
 using System.Text;
 using System.Threading.Tasks;
 using EnsureThat;
+using Essential.Interfaces;
 using brataVik.DTO.Hub.Request;
 using brataVik.DTO.Hub.Response;
 using brataVik.Enum;

@@ -8,6 +8,8 @@ using brataVik.Views.RegistrationLogin;
 using MvvmHelpers.Commands;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Command = Xamarin.Forms.Command;
+using Contact = brataVik.Models.Contact;
 
 namespace brataVik.ViewModels
 {

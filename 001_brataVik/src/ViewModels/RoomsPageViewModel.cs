@@ -5,7 +5,6 @@ using brataVik.Services;
 using brataVik.Services.Interfaces;
 using brataVik.Views.CreateChat;
 using brataVik.Views.Messages;
-using MvvmHelpers.Commands;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

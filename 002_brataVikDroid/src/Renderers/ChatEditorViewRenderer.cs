@@ -3,6 +3,8 @@ using Android.Graphics.Drawables;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(brataVik.Controls.ChatEditorView), typeof(brataVik.Droid.Renderers.ChatEditorViewRenderer))]
+
 namespace brataVik.Droid.Renderers
 {
     /// <summary>

@@ -11,6 +11,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Pattern = Java.Util.Regex.Pattern;
 
+[assembly: ExportRenderer(typeof(LinkableLabel), typeof(brataVik.Droid.Renderers.LinkableLabelRenderer))]
+
 namespace brataVik.Droid.Renderers
 {
     public class LinkableLabelRenderer : LabelRenderer

@@ -16,6 +16,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Contact = brataVik.Models.Contact;
 
 namespace brataVik.ViewModels.CreateChat
 {

@@ -11,6 +11,7 @@ using brataVik.Views.EditChat;
 using Prism.Navigation;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Contact = brataVik.Models.Contact;
 
 namespace brataVik.ViewModels.EditChat
 {

@@ -9,6 +9,7 @@ using MvvmHelpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ILogger = Microsoft.Extensions.Logging.ILogger;
+using PlatformConfiguration = Xamarin.Forms.PlatformConfiguration;
 
 namespace brataVik.Views.Messages
 {

@@ -1,0 +1,12 @@
+namespace brataVik.Enum
+{
+    /// <summary>
+    /// Which flow the confirmation page closes.
+    /// </summary>
+    public enum ConfirmationPageType
+    {
+        ForgotPassword,
+        Registration,
+        ResetPassword
+    }
+}

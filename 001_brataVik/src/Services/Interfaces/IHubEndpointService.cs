@@ -1,0 +1,10 @@
+namespace brataVik.Services.Interfaces
+{
+    /// <summary>
+    /// The hub address for the current settings.
+    /// </summary>
+    public interface IHubEndpointService
+    {
+        string GetHubEndpoint();
+    }
+}

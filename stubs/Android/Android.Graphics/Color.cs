@@ -1,0 +1,19 @@
+// Stands in for Android.Graphics.Color (Mono.Android): an ARGB colour.
+namespace Android.Graphics
+{
+    public struct Color
+    {
+        public Color(byte r, byte g, byte b, byte a)
+        {
+            R = r;
+            G = g;
+            B = b;
+            A = a;
+        }
+
+        public byte R { get; }
+        public byte G { get; }
+        public byte B { get; }
+        public byte A { get; }
+    }
+}
