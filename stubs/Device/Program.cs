@@ -3,7 +3,6 @@
 using System;
 using Device;
 
-AppDomain.CurrentDomain.FirstChanceException += (s, e) => { if (!(e.Exception is OperationCanceledException)) Console.Error.WriteLine("FCE " + e.Exception.GetType().Name + ": " + e.Exception.Message + "\n" + Environment.StackTrace); };
 var dataDir = ".device";
 for (var i = 0; i < args.Length - 1; i++)
 {

@@ -447,7 +447,10 @@ namespace Device
             {
                 case FileImageSource file: return file.File;
                 case UriImageSource uri: return uri.Uri?.ToString();
-                default: return source?.GetType().Name ?? "image";
+                default:
+                    // A wrapping source (an SVG source over a resource) names what it wraps.
+                    var inner = source?.GetType().GetProperty("ImageSource")?.GetValue(source) as ImageSource;
+                    return inner != null ? Source(inner) : "image";
             }
         }
 

@@ -5,6 +5,7 @@ using brataVik.Helpers;
 using brataVik.ViewModels;
 using brataVik.Extensions;
 using System.Reflection;
+using Xamarin.Forms.Xaml;
 using brataVik.Converters;
 
 namespace brataVik.Views
@@ -16,24 +17,18 @@ namespace brataVik.Views
     ///              used to show users the app's version, build details, usage metrics, and links to EULA, Privacy Policy, and Licenses.
     ///             </para>
     /// </summary>
+    [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class AboutPage : BasePage
     {
         readonly ILogger _logger;
 
-        // The page is built in code by InitializeComponent below; these are the sections and
-        // cells that OnAppearing prunes.
-        private TableView AboutTable;
-        private TableSection Build;
-        private ViewCell LastBuildOn;
-        private TableSection UsageMetrics;
-        private TableSection Debug;
-
         /// <summary>
-        /// The commands and values shown come from AboutPageViewModel bindings.
+        /// Code-behind holds no logic; the commands and values shown come from AboutPageViewModel
+        /// bindings.
         /// </summary>
 		public AboutPage()
         {
-            // Must run first: it builds the tree that the named cells and bindings refer to.
+            // Must run first: it builds the XAML tree that the named cells and bindings refer to.
 			InitializeComponent();
             _logger = LoggingHelper.Log();
         }
@@ -83,10 +78,11 @@ namespace brataVik.Views
         }
 
         /// <summary>
-        /// The three style lookups below read the loaded style dictionary itself: once merged into
-        /// Resources, its keys are not found through the Resources indexer.
+        /// The same table built in code, kept from the page's earlier code-built form; the page is
+        /// built from AboutPage.xaml, so nothing calls this. The style dictionary must be merged into
+        /// Resources before the three style lookups below, or the key lookups fail.
         /// </summary>
-        private void InitializeComponent() {
+        private void BuildAboutTableInCode() {
             var inverseBooleanConverter = new InverseBooleanConverter();
 
             var styles = new ResourceDictionary();
@@ -97,9 +93,9 @@ namespace brataVik.Views
             Resources.Add(styles);
             Resources.Add(converters);
 
-            var keyStyle = (Style)styles["AboutKeyLabelStyle"];
-            var valueStyle = (Style)styles["AboutValueLabelStyle"];
-            var legalStyle = (Style)styles["AboutLegalLabelStyle"];
+            var keyStyle = (Style)Resources["AboutKeyLabelStyle"];
+            var valueStyle = (Style)Resources["AboutValueLabelStyle"];
+            var legalStyle = (Style)Resources["AboutLegalLabelStyle"];
 
             LastBuildOn = CreateKeyValueCell("Last Built On:", "LastBuildTime", keyStyle, valueStyle);
             LastBuildOn.StyleId = "LastBuildOn";

@@ -121,7 +121,9 @@ namespace Prism.DryIoc
         /// </summary>
         private void AddUnregisteredConcreteDependencies()
         {
-            var pending = new Queue<Type>(_services.Where(d => d.ImplementationType != null).Select(d => d.ImplementationType));
+            var pending = new Queue<Type>(_services
+                .Where(d => d.ImplementationType != null && !IsFrameworkType(d.ImplementationType))
+                .Select(d => d.ImplementationType));
             var seen = new HashSet<Type>();
             while (pending.Count > 0)
             {
@@ -169,8 +171,17 @@ namespace Prism.DryIoc
         /// </summary>
         private static bool CanBuild(Type type) =>
             IsConstructible(type)
-            && type.Namespace?.StartsWith("System") != true
+            && !IsFrameworkType(type)
             && !typeof(Xamarin.Forms.BindableObject).IsAssignableFrom(type);
+
+        /// <summary>
+        /// .NET and Microsoft.Extensions types are registered by their own extensions, which pick
+        /// their constructors from what is registered; they are neither built nor looked into.
+        /// </summary>
+        private static bool IsFrameworkType(Type type) =>
+            type.Namespace == null
+            || type.Namespace.StartsWith("System")
+            || type.Namespace.StartsWith("Microsoft");
 
         /// <summary>
         /// Hands ActivatorUtilities the built provider, and builds unregistered concrete arguments
