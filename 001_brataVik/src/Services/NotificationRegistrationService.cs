@@ -90,12 +90,14 @@ namespace brataVik.Services
                 return;
             }
 
-            // The old token is dropped before the new one is registered.
+            // The old token is dropped before the new one is registered; a refused call (the hub
+            // has logged the user out) registers nothing.
             var oldRegistration = _deviceRegistrationService.GetDeviceRegistration();
             oldRegistration.DeviceToken = deviceToken;
-            await _hubApiService.UnregisterPushNotifications(oldRegistration);
-
-            await RegisterDevice();
+            if ((await _hubApiService.UnregisterPushNotifications(oldRegistration)).Success)
+            {
+                await RegisterDevice();
+            }
         }
 
         private async Task<bool> HasUserToken()
