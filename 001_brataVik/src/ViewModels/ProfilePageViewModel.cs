@@ -56,7 +56,7 @@ namespace brataVik.ViewModels
 					if (choice && Connectivity.NetworkAccess == NetworkAccess.Internet)
 					{
 						await NavigationHelpers.ExecuteLogout(this, AppNavigationService, _dataDeleter,
-							notificationRegistrationService);
+							notificationRegistrationService, true);
 					}
 				}
 			});
