@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
@@ -18,6 +19,8 @@ namespace Device
     {
         // Item views made from item templates, kept per items view so a redraw does not make them again.
         private readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> _itemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
+        // The item sources whose changes are watched: Android binds a replaced item (or a replaced group's items) again.
+        private readonly ConditionalWeakTable<INotifyCollectionChanged, ItemsView> _watched = new ConditionalWeakTable<INotifyCollectionChanged, ItemsView>();
         // The renderers the app registers (ExportRenderer), made for their elements as Android's platform does.
         private readonly ConditionalWeakTable<VisualElement, object> _renderers = new ConditionalWeakTable<VisualElement, object>();
         private readonly Context _context;
@@ -205,6 +208,11 @@ namespace Device
         {
             var items = (itemsView.ItemsSource as IEnumerable)?.Cast<object>().ToList() ?? new List<object>();
             var shown = new List<object>();
+            if (itemsView.ItemsSource is INotifyCollectionChanged observable && !_watched.TryGetValue(observable, out _))
+            {
+                _watched.Add(observable, itemsView);
+                observable.CollectionChanged += (sender, e) => Rebind(itemsView, e);
+            }
 
             if (itemsView is StructuredItemsView structured && structured.Header != null)
                 Templated(itemsView, structured.Header, structured.HeaderTemplate, shown);
@@ -261,7 +269,9 @@ namespace Device
             }
 
             var caption = view == null ? item?.ToString() : Texts(view, " | ").TrimStart(' ', '|');
-            Element($"item: {caption}", tap);
+            // An item laid out at the end of its row (one's own chat message) is drawn on the right.
+            var side = view?.HorizontalOptions.Alignment == LayoutAlignment.End ? "  (right)" : "";
+            Element($"item: {caption}{side}", tap);
 
             if (view != null)
             {
@@ -345,6 +355,25 @@ namespace Device
             }
 
             return view;
+        }
+
+        // A replaced item's view (a replaced group's item views) is made again, as Android binds the item again.
+        private void Rebind(ItemsView itemsView, NotifyCollectionChangedEventArgs e)
+        {
+            if (e.Action != NotifyCollectionChangedAction.Replace)
+                return;
+            var views = _itemViews.GetOrCreateValue(itemsView);
+            foreach (var item in e.NewItems.Cast<object>().Concat(e.OldItems.Cast<object>()))
+            {
+                foreach (var key in (item as IEnumerable)?.Cast<object>().Append(item) ?? new[] { item })
+                {
+                    if (key != null && views.TryGetValue(key, out var view))
+                    {
+                        itemsView.RemoveLogicalChild(view);
+                        views.Remove(key);
+                    }
+                }
+            }
         }
 
         private void Prune(ItemsView itemsView, IEnumerable<object> shown)
