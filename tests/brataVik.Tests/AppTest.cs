@@ -41,6 +41,9 @@ namespace brataVik.Tests
             await _hubApp.DisposeAsync();
         }
 
+        /// <summary>Stops the hub stand-in, as when the phone has no way to reach it.</summary>
+        protected Task StopHub() => _hubApp.StopAsync();
+
         protected static string NewDataFolder() =>
             Path.Combine(Path.GetTempPath(), "bratavik-tests", Guid.NewGuid().ToString("N"));
 

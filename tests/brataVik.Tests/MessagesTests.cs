@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using brataVik.Controls;
 using brataVik.DTO;
 using Device;
 using Hub;
-using Microsoft.AspNetCore.Builder;
 using Xunit;
 
 namespace brataVik.Tests
@@ -229,9 +227,5 @@ namespace brataVik.Tests
             Assert.Equal(count, Count(phone.Screen(), text));
             return phone.Screen();
         }
-
-        // Stops the hub stand-in, as when the phone has no way to reach it.
-        private Task StopHub() =>
-            ((WebApplication)typeof(AppTest).GetField("_hubApp", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this)).StopAsync();
     }
 }
