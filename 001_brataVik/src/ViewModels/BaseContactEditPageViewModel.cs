@@ -72,8 +72,6 @@ namespace brataVik.ViewModels
             Contacts = new ObservableCollection<Contact>();
             Invitees = new ObservableCollection<string>();
 
-            // The parameter is a CancellationToken, yet RemoveSelectedContact and
-            // RemoveSelectedInvitee execute this command with the query string.
             SearchContactsCommand = new Command<CancellationToken>(async (CancellationToken cancellationToken) => await SearchContacts(cancellationToken));
             AddSelectedContactCommand = new Command<Contact>(async (Contact contact) => await AddSelectedContact(contact));
             RemoveSelectedContactCommand = new Command<Contact>(async (Contact contact) => await RemoveSelectedContact(contact));
@@ -162,7 +160,7 @@ namespace brataVik.ViewModels
             // The search is rerun so a removed contact can show up again among the matches.
             if (!string.IsNullOrEmpty(SearchQuery))
             {
-                SearchContactsCommand.Execute(SearchQuery);
+                SearchContactsCommand.Execute(CancellationToken.None);
             }
 
             return Task.CompletedTask;
@@ -174,7 +172,7 @@ namespace brataVik.ViewModels
             
             if (!string.IsNullOrEmpty(SearchQuery))
             {
-                SearchContactsCommand.Execute(SearchQuery);
+                SearchContactsCommand.Execute(CancellationToken.None);
             }
 
             return Task.CompletedTask;
