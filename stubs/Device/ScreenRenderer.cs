@@ -111,6 +111,10 @@ namespace Device
                 case TableView tableView:
                     DrawTable(tableView);
                     return;
+                case RefreshView refreshView:
+                    // Pulling the list down; its content is drawn below.
+                    Element(Disabled($"pull to refresh{(refreshView.IsRefreshing ? ": refreshing" : "")}", refreshView), () => refreshView.IsRefreshing = true);
+                    break;
                 case View view when Tapper(view) is Action tap:
                     Element(Disabled($"button: {Caption(view)}", view), tap);
                     return;
@@ -412,6 +416,10 @@ namespace Device
         private static string LabelText(Label label)
         {
             var text = label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text;
+            // Bold spans in a text (a highlighted match) are named after it, as Android draws them apart.
+            var bold = label.FormattedText?.Spans.Where(s => s.FontAttributes.HasFlag(FontAttributes.Bold)).Select(s => s.Text).ToList();
+            if (bold?.Count > 0)
+                text += $" (bold: {string.Join(", ", bold)})";
             return label.UpdateFormsText(text, label.TextTransform)?.Replace("\r", "").Replace("\n", " / ");
         }
 

@@ -230,6 +230,8 @@ namespace brataVik.Services
             }
 
             await StoreChatRoomsAsync(roomsTargetIdentifier, chatRooms);
+            // Members not met before are fetched now, so their names are there when the list shows.
+            await GetService.Resolve<IUserHubService>().GetUsersIfNotExistInLocal(chatRooms.SelectMany(x => x.RegisteredChatUsers ?? new List<Guid>()));
             await _targetHostEnvironmentService.UpdateUnreadMessageCountAsync(roomsTargetIdentifier, result.Data.UnreadMessageCount);
 
             lock (StoredChatRoomsHashCodes)
