@@ -189,6 +189,8 @@ namespace Hub
             {
                 invitation.InviteId = invitation.InviteId == Guid.Empty ? Guid.NewGuid() : invitation.InviteId;
                 invitation.ExpiresAt = now.AddMinutes(invitation.ExpiresInMinutes);
+                // The seeded invitations were "e-mailed" before the hub started.
+                state.Print($"invitation code for {invitation.Email}: {invitation.Code}");
             }
             foreach (var seedRoom in seed.Rooms)
             {
