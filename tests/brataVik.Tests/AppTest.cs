@@ -33,6 +33,14 @@ namespace brataVik.Tests
             Hub = _hubApp.Services.GetRequiredService<HubState>();
         }
 
+        /// <summary>Replaces the hub with a fresh one on the same address: the seed again, no tokens.</summary>
+        protected async Task RestartHub()
+        {
+            await _hubApp.StopAsync();
+            await _hubApp.DisposeAsync();
+            await InitializeAsync();
+        }
+
         public async Task DisposeAsync()
         {
             foreach (var phone in _phones)

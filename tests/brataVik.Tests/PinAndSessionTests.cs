@@ -284,22 +284,5 @@ namespace brataVik.Tests
             };
             mainLooper.GetMethod("Invoke", new[] { typeof(Action) }).Invoke(null, new object[] { move });
         }
-
-        /// <summary>
-        /// Replaces the fixture's hub with a fresh one on the same address (seed data again, no tokens).
-        /// </summary>
-        private async Task RestartHub()
-        {
-            var hubAppField = typeof(AppTest).GetField("_hubApp", BindingFlags.Instance | BindingFlags.NonPublic);
-            var old = (WebApplication)hubAppField.GetValue(this);
-            await old.StopAsync();
-            await old.DisposeAsync();
-
-            var fresh = Program.Build(Array.Empty<string>());
-            await fresh.StartAsync();
-            hubAppField.SetValue(this, fresh);
-            typeof(AppTest).GetProperty(nameof(Hub), BindingFlags.Instance | BindingFlags.NonPublic)
-                .SetValue(this, fresh.Services.GetRequiredService<HubState>());
-        }
     }
 }
