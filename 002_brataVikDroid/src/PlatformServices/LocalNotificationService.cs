@@ -11,6 +11,8 @@ namespace brataVik.Droid.PlatformServices
     public class LocalNotificationService : ILocalNotificationService
     {
         private const int NotificationId = 0;
+        // Counts the resumes, so a count that finishes after the app came back posts nothing.
+        private int _resumes;
         private ITargetHostEnvironmentService _targetHostEnvironmentService;
         /// <summary>
         /// Resolved on first use and cached afterwards.
@@ -63,10 +65,12 @@ namespace brataVik.Droid.PlatformServices
         /// </summary>
         public async void SendUnreadMessageLocalNotification()
         {
+            var resumes = _resumes;
             var unreadCount = await TargetHostEnvironmentService.CountAllUnreadMessages();
 
-            // With nothing unread, no alert is posted and an existing one is left as it is.
-            if(unreadCount == 0)
+            // With nothing unread, or once the app has resumed meanwhile (opening a notification
+            // pauses and resumes it at once), no alert is posted and an existing one is left as it is.
+            if(unreadCount == 0 || resumes != _resumes)
             {
                 return;
             }
@@ -92,6 +96,7 @@ namespace brataVik.Droid.PlatformServices
 
         public void ResetNotificationCounter()
         {
+            _resumes++;
             var notificationManager = Application.Context.GetSystemService(Context.NotificationService) as NotificationManager;
 
             if (notificationManager != null)
