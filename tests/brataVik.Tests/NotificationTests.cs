@@ -27,6 +27,7 @@ namespace brataVik.Tests
             See(phone, "== RoomsPage");
             var first = WaitForDevice("bob@opo.example", null);
             Assert.Equal(1, first.DeviceType);
+            Assert.Contains(":APA91b", first.DeviceToken);
 
             // The next run of the device gets a new FCM token: OnNewToken registers it in place of the old one.
             Quit(phone);
@@ -103,28 +104,26 @@ namespace brataVik.Tests
         }
 
         [Theory]
-        [InlineData("rooms page of the same host", false)]
-        [InlineData("the room itself", false)]
-        [InlineData("another room", true)]
-        public void J23_APushIsNotShownOnTheRoomsPageOrInTheRoomItConcerns(string where, bool posted)
+        [InlineData("rooms", Opo, false)]
+        [InlineData("rooms", "22222222-2222-4222-8222-222222222222", true)]
+        [InlineData("the room", Opo, false)]
+        [InlineData("another room", Opo, true)]
+        public void J23_APushIsNotShownOnItsHostsRoomsPageNorInItsRoom(string where, string host, bool posted)
         {
             var phone = LogIn("bob@opo.example");
             See(phone, "Logistics");
             WaitForDevice("bob@opo.example", null);
-            if (where == "the room itself")
+            if (where != "rooms")
             {
-                Tap(phone, "Case 20-01-0001");
-                InRoom(phone, "Case 20-01-0001");
-            }
-            else if (where == "another room")
-            {
-                Tap(phone, "Logistics");
-                InRoom(phone, "Logistics");
+                var room = where == "the room" ? "Case 20-01-0001" : "Logistics";
+                Tap(phone, room);
+                InRoom(phone, room);
             }
 
-            phone.Run("push " + NewMessageFromAlice("Case 20-01-0001", "Kidney is on its way"));
+            phone.Run("push " + NewMessageFromAlice("Case 20-01-0001", "Kidney is on its way").Replace("identifier=" + Opo, "identifier=" + host));
             phone.Run("wait 2");
             Assert.Equal(posted, phone.Screen().Contains(NewMessageChannel));
+            Assert.Empty(phone.Crashes);
         }
 
         [Fact]
@@ -210,11 +209,12 @@ namespace brataVik.Tests
             var phone = LogIn("bob@opo.example");
             See(phone, "Logistics");
             var properties = (System.Collections.IDictionary)Get(PhoneType(phone, "Xamarin.Forms.Application").GetProperty("Current").GetValue(null), "Properties");
-            var longAgo = DateTime.Now.AddHours(-3);
-            properties["LastKnownAppActivityTime"] = longAgo;
+            // The last activity long ago, as after a long pause; opening the menu is a touch that calls no hub.
+            properties["LastKnownAppActivityTime"] = DateTime.Now.AddHours(-3);
+            var touched = DateTime.Now;
 
-            Tap(phone, "Logistics");
-            Assert.True((DateTime)properties["LastKnownAppActivityTime"] > DateTime.Now.AddMinutes(-1));
+            phone.Run("menu");
+            Assert.InRange((DateTime)properties["LastKnownAppActivityTime"], touched, DateTime.Now);
         }
 
         // ---- helpers ----
