@@ -63,6 +63,26 @@ namespace brataVik.Tests
         }
 
         [Fact]
+        public void J23_APushForANewChatOpensTheNewRoom()
+        {
+            var phone = LogIn("bob@opo.example");
+            See(phone, "Logistics");
+            WaitForDevice("bob@opo.example", null);
+            phone.Run("menu");
+            Tap(phone, "Profile");
+            See(phone, "== ProfilePage");
+
+            phone.Run("push " + NewChatByAlice("Transport"));
+            See(phone, $"#1 {NewMessageChannel} Transport: Alice Adams added you to a chat.");
+
+            phone.Run("open 1");
+            InRoom(phone, "Transport");
+            phone.Run("back");
+            See(phone, "item: Transport");
+            Assert.Empty(phone.Crashes);
+        }
+
+        [Fact]
         public void J23_ANotificationOpenedWhileLoggedOutOpensTheRoomAfterLogin()
         {
             var phone = LogIn("bob@opo.example");
@@ -250,6 +270,26 @@ namespace brataVik.Tests
                 var bobsToken = Hub.Devices.Single(d => d.UserId == Hub.FindUser("bob@opo.example").UserId).DeviceToken;
                 Hub.PostMessage(room, Hub.FindUser("alice@opo.example").UserId, content);
                 line = Hub.Printed.Last(l => l.StartsWith($"push to {bobsToken}: "));
+            }
+            return line.Substring(line.IndexOf(": ", StringComparison.Ordinal) + 2);
+        }
+
+        /// <summary>Alice opens a chat with bob, as creating it on her phone does; returns the push the hub printed for bob.</summary>
+        private string NewChatByAlice(string title)
+        {
+            string line;
+            lock (Hub)
+            {
+                var alice = Hub.FindUser("alice@opo.example");
+                var bob = Hub.FindUser("bob@opo.example");
+                var room = new Hub.Room
+                {
+                    ChatRoomId = Guid.NewGuid(), TargetIdentifier = Opo, Title = title, CreatedBy = alice.UserId,
+                    CreatedOn = DateTime.UtcNow, Members = { alice.UserId, bob.UserId },
+                };
+                Hub.Rooms.Add(room);
+                Hub.Push(bob.UserId, "NewChatRoom", room, alice.Name + " added you to a chat.");
+                line = Hub.Printed.Last(l => l.StartsWith("push to "));
             }
             return line.Substring(line.IndexOf(": ", StringComparison.Ordinal) + 2);
         }
