@@ -42,12 +42,7 @@ namespace brataVik.Tests
         [Fact]
         public void J23_APushOnAnotherPagePostsANotificationThatOpensTheRoom()
         {
-            var phone = LogIn("bob@opo.example");
-            See(phone, "Logistics");
-            WaitForDevice("bob@opo.example", null);
-            phone.Run("menu");
-            Tap(phone, "Profile");
-            See(phone, "== ProfilePage");
+            var phone = BobOnProfile();
 
             phone.Run("push " + NewMessageFromAlice("Case 20-01-0001", "Kidney is on its way"));
             See(phone, $"#1 {NewMessageChannel} Case 20-01-0001: Alice Adams: Kidney is on its way");
@@ -65,12 +60,7 @@ namespace brataVik.Tests
         [Fact]
         public void J23_APushForANewChatOpensTheNewRoom()
         {
-            var phone = LogIn("bob@opo.example");
-            See(phone, "Logistics");
-            WaitForDevice("bob@opo.example", null);
-            phone.Run("menu");
-            Tap(phone, "Profile");
-            See(phone, "== ProfilePage");
+            var phone = BobOnProfile();
 
             phone.Run("push " + NewChatByAlice("Transport"));
             See(phone, $"#1 {NewMessageChannel} Transport: Alice Adams added you to a chat.");
@@ -238,6 +228,18 @@ namespace brataVik.Tests
         }
 
         // ---- helpers ----
+
+        /// <summary>Bob logged in with his device registered at the hub, on another page than the rooms.</summary>
+        private Phone BobOnProfile()
+        {
+            var phone = LogIn("bob@opo.example");
+            See(phone, "Logistics");
+            WaitForDevice("bob@opo.example", null);
+            phone.Run("menu");
+            Tap(phone, "Profile");
+            See(phone, "== ProfilePage");
+            return phone;
+        }
 
         private void LogOut(Phone phone)
         {

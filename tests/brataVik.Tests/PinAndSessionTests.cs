@@ -58,7 +58,7 @@ namespace brataVik.Tests
             See(phone, "Verify your new PIN");
             Digits(phone, Pin);
             See(phone, "== ProfilePage");
-            Assert.Contains($"{Number(phone, "PIN Re-authentication") + 1}. switch: on", phone.Screen());
+            See(phone, $"{Number(phone, "PIN Re-authentication") + 1}. switch: on");
             // Stored in the order typed (the digit stack is read newest-first).
             Assert.Equal(Pin, StoredPin(folder));
 
@@ -234,6 +234,8 @@ namespace brataVik.Tests
             phone.Run("menu");
             Tap(phone, "button: Profile");
             See(phone, "PIN Re-authentication");
+            // The page reads the user and then the switches' stored states back: a tap before that is undone.
+            phone.Run("wait 1");
         }
 
         // The switch is the element after its label.

@@ -61,62 +61,17 @@ namespace brataVik.Services
             _authenticationService = EnsureArg.IsNotNull(authenticationService, nameof(authenticationService));
         }
 
-        public async Task RefreshChatRooms(CancellationToken cancellationToken)
+        public Task RefreshChatRooms(CancellationToken cancellationToken)
         {
-            var acquired = false;
-            try
+            return PollingLoop.RunAsync(Mutex, AppConstants.SyncInterval.ChatRoomsRefreshIntervalSeconds, async () =>
             {
-                // A zero timeout makes this a try-acquire, so only one refresh loop runs at a time
-                // across all instances.
-                acquired = await Mutex.WaitAsync(0, cancellationToken);
-                if (acquired)
+                var targetIdentifier = await _targetHostEnvironmentService.GetCurrentTargetHostIdentifierAsync();
+                var result = await SyncChatRoomsAsync(targetIdentifier);
+                if (result.HasChanged && !cancellationToken.IsCancellationRequested)
                 {
-                    do
-                    {
-                        try
-                        {
-                            var refreshStartedOn = DateTime.Now;
-                            var targetIdentifier = await _targetHostEnvironmentService.GetCurrentTargetHostIdentifierAsync();
-                            var result = await SyncChatRoomsAsync(targetIdentifier);
-                            if (result.HasChanged && !cancellationToken.IsCancellationRequested)
-                            {
-                                _refreshChatRoomPageEventManager.HandleEvent(this, EventArgs.Empty, nameof(RefreshChatRoomPageEvent));
-                            }
-
-                            var sleepFor = refreshStartedOn.AddSeconds(AppConstants.SyncInterval.ChatRoomsRefreshIntervalSeconds) - DateTime.Now;
-                            if (sleepFor > TimeSpan.Zero)
-                            {
-                                await Task.Delay(sleepFor, cancellationToken);
-                            }
-                        }
-                        catch (OperationCanceledException)
-                        {
-                            break;
-                        }
-                        catch (Exception ex)
-                        {
-                            ErrorManagementService.LogException(LoggingHelper.Log(), ex, LogLevel.Critical);
-                        }
-                    }
-                    while (!cancellationToken.IsCancellationRequested);
-                    Mutex.Release();
+                    _refreshChatRoomPageEventManager.HandleEvent(this, EventArgs.Empty, nameof(RefreshChatRoomPageEvent));
                 }
-            }
-            catch (OperationCanceledException)
-            {
-                if (acquired)
-                {
-                    Mutex.Release();
-                }
-            }
-            catch (Exception ex)
-            {
-                ErrorManagementService.LogException(LoggingHelper.Log(), ex, LogLevel.Critical);
-                if (acquired)
-                {
-                    Mutex.Release();
-                }
-            }
+            }, cancellationToken);
         }
 
         public static void ResetCancellationToken()

@@ -36,64 +36,19 @@ namespace brataVik.Services
             _chatRoomContactsService = EnsureArg.IsNotNull(chatRoomContactsService, nameof(chatRoomContactsService));
         }
 
-        public async Task RefreshUsers(CancellationToken cancellationToken)
+        public Task RefreshUsers(CancellationToken cancellationToken)
         {
-            var acquired = false;
-            try
+            return PollingLoop.RunAsync(Mutex, AppConstants.SyncInterval.UserRefreshIntervalSeconds, async () =>
             {
-                // A zero timeout makes this a try-acquire, so only one refresh loop runs at a time
-                // across all instances.
-                acquired = await Mutex.WaitAsync(0, cancellationToken);
-                if (acquired)
+                // The members of every room of the current host are fetched again, so
+                // renamed users show their new names.
+                var roomIds = await _chatRoomService.GetAllIdsForTargetHostAsync();
+                var userIds = (await _chatRoomContactsService.GetContactIdsForChatRoomsAsync(roomIds)).Distinct().ToList();
+                if (userIds.Any())
                 {
-                    do
-                    {
-                        try
-                        {
-                            var refreshStartedOn = DateTime.Now;
-                            // The members of every room of the current host are fetched again, so
-                            // renamed users show their new names.
-                            var roomIds = await _chatRoomService.GetAllIdsForTargetHostAsync();
-                            var userIds = (await _chatRoomContactsService.GetContactIdsForChatRoomsAsync(roomIds)).Distinct().ToList();
-                            if (userIds.Any())
-                            {
-                                await GetUsers(userIds);
-                            }
-
-                            var sleepFor = refreshStartedOn.AddSeconds(AppConstants.SyncInterval.UserRefreshIntervalSeconds) - DateTime.Now;
-                            if (sleepFor > TimeSpan.Zero)
-                            {
-                                await Task.Delay(sleepFor, cancellationToken);
-                            }
-                        }
-                        catch (OperationCanceledException)
-                        {
-                            break;
-                        }
-                        catch (Exception ex)
-                        {
-                            ErrorManagementService.LogException(LoggingHelper.Log(), ex, LogLevel.Critical);
-                        }
-                    }
-                    while (!cancellationToken.IsCancellationRequested);
-                    Mutex.Release();
+                    await GetUsers(userIds);
                 }
-            }
-            catch (OperationCanceledException)
-            {
-                if (acquired)
-                {
-                    Mutex.Release();
-                }
-            }
-            catch (Exception ex)
-            {
-                ErrorManagementService.LogException(LoggingHelper.Log(), ex, LogLevel.Critical);
-                if (acquired)
-                {
-                    Mutex.Release();
-                }
-            }
+            }, cancellationToken);
         }
 
         public static void ResetCancellationToken()
