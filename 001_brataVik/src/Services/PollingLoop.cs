@@ -63,5 +63,19 @@ namespace brataVik.Services
                 }
             }
         }
+
+        /// <summary>
+        /// Cancels a loop's token source, so a loop waiting on its token stops before the source is
+        /// disposed, and hands out a fresh one.
+        /// </summary>
+        public static CancellationTokenSource Renew(CancellationTokenSource source)
+        {
+            if (source.Token.CanBeCanceled)
+            {
+                source.Cancel();
+            }
+            source.Dispose();
+            return new CancellationTokenSource();
+        }
     }
 }

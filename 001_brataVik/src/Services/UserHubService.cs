@@ -55,13 +55,7 @@ namespace brataVik.Services
         {
             lock (CancelLock)
             {
-                // Cancelling first stops a loop waiting on the old token before it is disposed.
-                if (CancellationTokenSource.Token.CanBeCanceled)
-                {
-                    CancellationTokenSource.Cancel();
-                }
-                CancellationTokenSource.Dispose();
-                CancellationTokenSource = new CancellationTokenSource();
+                CancellationTokenSource = PollingLoop.Renew(CancellationTokenSource);
             }
         }
 
