@@ -58,6 +58,8 @@ namespace brataVik.Tests
             See(phone, "Verify your new PIN");
             Digits(phone, Pin);
             See(phone, "== ProfilePage");
+            // The switch line is counted once the page has read the user back, which moves it down.
+            See(phone, "bob@opo.example");
             See(phone, $"{Number(phone, "PIN Re-authentication") + 1}. switch: on");
             // Stored in the order typed (the digit stack is read newest-first).
             Assert.Equal(Pin, StoredPin(folder));
@@ -234,12 +236,17 @@ namespace brataVik.Tests
             phone.Run("menu");
             Tap(phone, "button: Profile");
             See(phone, "PIN Re-authentication");
-            // The page reads the user and then the switches' stored states back: a tap before that is undone.
-            phone.Run("wait 1");
         }
 
         // The switch is the element after its label.
-        private static void TapPinSwitch(Phone phone) => phone.Run($"tap {Number(phone, "PIN Re-authentication") + 1}");
+        private static void TapPinSwitch(Phone phone)
+        {
+            // Each time the page appears it reads the user and then the switches' stored states back: a tap
+            // before that is undone, and the user's lines move the switch down.
+            See(phone, "bob@opo.example");
+            phone.Run("wait 1");
+            phone.Run($"tap {Number(phone, "PIN Re-authentication") + 1}");
+        }
 
         private static void Digits(Phone phone, string digits)
         {
