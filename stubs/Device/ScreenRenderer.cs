@@ -323,6 +323,9 @@ namespace Device
         {
             if (content is View view && template == null)
             {
+                // As on Android, a header, footer or empty view is a logical child of the list and takes its context.
+                if (view.Parent == null)
+                    itemsView.AddLogicalChild(view);
                 Content(view);
                 return;
             }

@@ -27,8 +27,11 @@ namespace brataVik.Tests
 
             Type(phone, TitleEntry, "Transport 20-01-0003");
             Tap(phone, "Associated daldaNex Case");
+            Type(phone, "search \"Enter Donor Name or ID\"", "20-01");
+            See(phone, "... +20 cases not displayed, narrow search criteria");
             Type(phone, "search \"Enter Donor Name or ID\"", "0003");
             See(phone, "20-01-0003 - Bruce Banner - Adv. Health North");
+            Gone(phone, "cases not displayed");
             Tap(phone, "20-01-0003 - Bruce Banner");
             See(phone, "== CreateChatPage");
             See(phone, "label: 20-01-0003 - Bruce Banner - Adv. Health North");
