@@ -23,7 +23,8 @@ namespace brataVik.Tests
         {
             var phone = OpenRoom(CaseRoom);
             See(phone, "button: Case 20-01-0001 4 Members");
-            See(phone, "label: " + Day(DateTime.Now));
+            lock (Hub)
+                See(phone, "label: " + Day(Room(CaseRoom).Messages[0].CreatedOn.ToLocalTime()));
             See(phone, "| Donor arrived at Mercy General");
             Assert.Matches(@"item: Alice Adams - [^\n]*\| Donor arrived at Mercy General\r?\n", phone.Screen());
             Assert.Matches(@"item: Bob Brown - [^\n]*\| OR booked for 14:00  \(right\)", phone.Screen());
@@ -125,7 +126,10 @@ namespace brataVik.Tests
         [InlineData(1)]
         public void MessagesAreGroupedByTheirDay(int days)
         {
-            var when = DateTime.UtcNow.AddDays(days);
+            DateTime seeded;
+            lock (Hub)
+                seeded = Room(Logistics).Messages[0].CreatedOn;
+            var when = seeded.AddDays(days);
             if (days < 0)
                 lock (Hub)
                     Hub.NewMessage(Room(Logistics), Alice, "Another day", when);
@@ -137,11 +141,11 @@ namespace brataVik.Tests
             See(phone, "| Another day", 10);
 
             // Each day's header comes before that day's messages, the days in order.
-            var today = "label: " + Day(DateTime.Now);
+            var seededDay = "label: " + Day(seeded.ToLocalTime());
             var other = "label: " + Day(when.ToLocalTime());
             var expected = days < 0
-                ? new[] { other, "| Another day", today, "| Van leaves at 9" }
-                : new[] { today, "| Van leaves at 9", other, "| Another day" };
+                ? new[] { other, "| Another day", seededDay, "| Van leaves at 9" }
+                : new[] { seededDay, "| Van leaves at 9", other, "| Another day" };
             var shown = phone.Screen().Split('\n').Select(l => expected.FirstOrDefault(l.Contains)).Where(e => e != null);
             Assert.Equal(expected, shown);
             Assert.Empty(phone.Crashes);
