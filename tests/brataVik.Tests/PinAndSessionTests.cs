@@ -52,12 +52,7 @@ namespace brataVik.Tests
             See(phone, "switch: off");
             Assert.Null(StoredPin(folder));
 
-            TapPinSwitch(phone);
-            See(phone, "Enter your new PIN");
-            Digits(phone, Pin);
-            See(phone, "Verify your new PIN");
-            Digits(phone, Pin);
-            See(phone, "== ProfilePage");
+            SetPin(phone);
             // The switch line is counted once the page has read the user back, which moves it down.
             See(phone, "bob@opo.example");
             See(phone, $"{Number(phone, "PIN Re-authentication") + 1}. switch: on");
@@ -222,13 +217,19 @@ namespace brataVik.Tests
             var phone = LogIn("bob@opo.example", phone: StartPhone(folder));
             See(phone, "== RoomsPage");
             OpenProfile(phone);
+            SetPin(phone);
+            return phone;
+        }
+
+        // Turns the switch on with two matching PINs, back to Profile.
+        private static void SetPin(Phone phone)
+        {
             TapPinSwitch(phone);
             See(phone, "Enter your new PIN");
             Digits(phone, Pin);
             See(phone, "Verify your new PIN");
             Digits(phone, Pin);
             See(phone, "== ProfilePage");
-            return phone;
         }
 
         private static void OpenProfile(Phone phone)
