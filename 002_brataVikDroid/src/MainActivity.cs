@@ -114,9 +114,9 @@ namespace brataVik.Droid
             // startup.
             var environment = System.Enum.Parse<EnvironmentType>(appSettings?.Environment);
 
-            if (environment == EnvironmentType.DEV)
+            if (environment != EnvironmentType.Development)
             {
-                // Block screenshots
+                // Block screenshots everywhere but on a developer's build
                 Window?.SetFlags(WindowManagerFlags.Secure, WindowManagerFlags.Secure);
             }
         }

@@ -57,6 +57,22 @@ namespace brataVik.Tests
             Assert.Empty(phone.Crashes);
         }
 
+        /// <summary>Each notification opens the room of its own push; one without a title and body is posted too.</summary>
+        [Fact]
+        public void J23_TwoPushesPostTwoNotificationsThatEachOpenTheirOwnRoom()
+        {
+            var phone = BobOnProfile();
+
+            phone.Run("push " + NewMessageFromAlice("Case 20-01-0001", "Kidney is on its way"));
+            See(phone, $"#1 {NewMessageChannel} Case 20-01-0001: Alice Adams: Kidney is on its way");
+            phone.Run("push " + System.Text.RegularExpressions.Regex.Replace(NewMessageFromAlice("Logistics", "Van leaves at 9"), "(title|body)=(\"[^\"]*\"|\\S+) ", ""));
+            See(phone, $"#2 {NewMessageChannel}");
+
+            phone.Run("open 1");
+            InRoom(phone, "Case 20-01-0001");
+            Assert.Empty(phone.Crashes);
+        }
+
         [Fact]
         public void J23_APushForANewChatOpensTheNewRoom()
         {
@@ -180,7 +196,7 @@ namespace brataVik.Tests
         }
 
         [Fact]
-        public void MainActivity_CreatesBothChannelsAndLeavesTheWindowOpenOutsideDev()
+        public void MainActivity_CreatesBothChannelsAndLeavesTheWindowOpenInDevelopment()
         {
             var phone = StartPhone();
             See(phone, "== CarouselPage");

@@ -13,7 +13,7 @@ namespace brataVik.Droid.PlatformServices
         public double GetAvailableFreeSpace()
         {
             // Measures the volume that holds the app's personal folder, not external storage.
-            StatFs stat = new StatFs(Environment.GetFolderPath(Environment.SpecialFolder.Personal));
+            StatFs stat = new StatFs(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal));
             var bytesAvailable = stat.BlockSizeLong * stat.AvailableBlocksLong;
             return bytesAvailable;
         }

@@ -28,8 +28,8 @@ namespace brataVik.Droid.PlatformServices
                 // Every data pair is copied into the intent extras so MainActivity can read the
                 // push payload when the alert is tapped.
                 var messageData = message.Data;
-                // GetNotification returns null for data-only messages, and the Title and Body
-                // reads below then fail.
+                // GetNotification returns null for data-only messages, which post an alert with no
+                // title or text.
                 var messageNotification = message.GetNotification();
 
                 Intent intent = new Intent(Application.Context, typeof(MainActivity));
@@ -38,23 +38,23 @@ namespace brataVik.Droid.PlatformServices
                     intent.PutExtra(key.Key, key.Value);
                 }
 
-                // Request code 0 together with UpdateCurrent means every new-message alert shares
-                // one PendingIntent, and its extras are overwritten by the latest push.
-                PendingIntent pendingIntent = PendingIntent.GetActivity(Application.Context, NotificationId, intent, PendingIntentFlags.UpdateCurrent);
+                // Ids fall in 1 to 9999, so 0 stays the unread-count alert's; two alerts can still
+                // collide and one replaces the other.
+                var randomizedNotification = new Random(); //Pull some randomization for cases where notification id 0 is already in use
+                var randomizedNotificationId = randomizedNotification.Next(1, 10000);
+
+                // The alert's id is its request code, so each alert keeps a PendingIntent of its own
+                // with the extras of its own push.
+                PendingIntent pendingIntent = PendingIntent.GetActivity(Application.Context, randomizedNotificationId, intent, PendingIntentFlags.UpdateCurrent);
 
                 Notification.Builder notificationBuilder = new Notification.Builder(Application.Context, "brataVik_new_message_notification_channel")
-                    .SetContentTitle(messageNotification.Title) //Message Title
-                    .SetContentText(messageNotification.Body) // Message Content
+                    .SetContentTitle(messageNotification?.Title) //Message Title
+                    .SetContentText(messageNotification?.Body) // Message Content
                     .SetSmallIcon(Resource.Mipmap.logo_daldanex_foreground)
                     .SetAutoCancel(true)
                     .SetContentIntent(pendingIntent);
 
                 var notification = notificationBuilder.Build();
-
-                // Ids fall in 0 to 9999, so two alerts can still collide and one replaces the
-                // other; id 0 also replaces the unread-count alert.
-                var randomizedNotification = new Random(); //Pull some randomization for cases where notification id 0 is already in use
-                var randomizedNotificationId = randomizedNotification.Next(0, 10000);
 
                 notificationManager.Notify(randomizedNotificationId, notification);
             }
