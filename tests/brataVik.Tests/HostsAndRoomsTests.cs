@@ -126,6 +126,22 @@ namespace brataVik.Tests
         }
 
         [Fact]
+        public void J12_ACaseWithoutAUnosIdIsFoundByItsDonorId()
+        {
+            lock (Hub)
+            {
+                var found = Hub.FindHost(Mercy).Cases.Single(c => c.CaseId == "20-01-0001");
+                found.UnosId = null;
+                found.DonorId = "DN4711";
+            }
+            var phone = LogIn("bob@opo.example");
+            See(phone, "item: Case 20-01-0001");
+            Type(phone, "search \"Search Chats", "DN47");
+            See(phone, "item: Case 20-01-0001 | DN4711 (bold: DN47)\n");
+            Assert.Empty(phone.Crashes);
+        }
+
+        [Fact]
         public void J11_RoomsSortUnreadFirstThenNewestMessageThenMostUnreadThenOldestThenTitle()
         {
             lock (Hub)

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using brataVik.Models;
 using brataVik.Services;
 using brataVik.Services.Interfaces;
@@ -153,6 +154,19 @@ namespace brataVik.Tests
             See(phone, "Registration Complete");
             lock (Hub)
                 Assert.NotNull(Hub.FindUser("erin@opo.example"));
+        }
+
+        [Fact]
+        public async Task J05_AResetRequestWithoutTheHubShowsTheErrorAndStays()
+        {
+            var phone = StartPhone();
+            Tap(phone, "Get Started");
+            Tap(phone, "FORGOT PASSWORD?");
+            Type(phone, "entry \"Email\"", "bob@opo.example");
+            await StopHub();
+            Tap(phone, "SUBMIT");
+            See(phone, "!! alert \"Error\": An error has occurred.");
+            Assert.StartsWith("== ForgotPasswordPage", phone.Screen());
         }
 
         [Fact]

@@ -96,6 +96,12 @@ namespace brataVik.Tests
             See(phone, "item: help: List available commands");
             See(phone, "item: status: Case status summary");
 
+            // The "No results" row selects nothing.
+            Type(phone, "search \"Search daldaNex Commands\"", "zzzz");
+            See(phone, "item: No results for zzzz");
+            Tap(phone, "item: No results for zzzz");
+            Assert.StartsWith("== ChatCommandPage", phone.Run("wait 1"));
+
             // The results are drawn under the full list: only "status" is listed twice.
             Type(phone, "search \"Search daldaNex Commands\"", "stat");
             var screen = WaitForCount(phone, "item: status: Case status summary", 2);

@@ -67,6 +67,7 @@ namespace brataVik.Tests
         [Theory]
         [InlineData("right")]
         [InlineData("wrong")]
+        [InlineData("wrong across a relaunch")]
         [InlineData("cancel")]
         public void J07_ARelaunchWithinThePinDelayShowsTheKeypadTheRightPinUnlocksFiveWrongOrCancelLogOut(string entry)
         {
@@ -89,8 +90,15 @@ namespace brataVik.Tests
                     See(phone, "Mercy OPO (OPO)");
                     break;
                 case "wrong":
+                case "wrong across a relaunch":
                     for (var attempt = 1; attempt <= 5; attempt++)
                     {
+                        // A relaunch before the last try keeps the failures counted.
+                        if (attempt == 5 && entry != "wrong")
+                        {
+                            Quit(phone);
+                            phone = StartPhone(folder);
+                        }
                         See(phone, "== PinEntryPage");
                         Digits(phone, "000000");
                     }

@@ -76,6 +76,26 @@ namespace brataVik.Tests
             See(phone, "== RoomsPage");
         }
 
+        /// <summary>A chat the hub refuses for the session (its token gone) logs out, with no error dialog.</summary>
+        [Fact]
+        public void J16_ACreateRefusedForTheSessionLogsOutWithoutADialog()
+        {
+            var phone = NewChat();
+            Type(phone, TitleEntry, "Transport");
+            Tap(phone, "Chat Members *");
+            Type(phone, ContactSearch, "Nico");
+            See(phone, "button: Nicole Chaparro / nchaparro@opo.example");
+            Tap(phone, "Nicole Chaparro");
+            phone.Run("back");
+            See(phone, "label: Nicole Chaparro / nchaparro@opo.example");
+            lock (Hub)
+                Hub.Tokens.Clear();
+            Tap(phone, "CREATE");
+            See(phone, "== LoginPage");
+            Assert.DoesNotContain("!! alert", phone.Run("wait 1"));
+            Assert.Empty(phone.Crashes);
+        }
+
         [Fact]
         public void J17_RoomDetailsShowTitleCaseMembersAndInvitees()
         {

@@ -11,7 +11,7 @@ namespace brataVik.Attributes
     {
         public MaxLengthLarge() : this(1000) { }
 
-        public MaxLengthLarge(int length) : base(1000)
+        public MaxLengthLarge(int length) : base(length)
         {
 
         }

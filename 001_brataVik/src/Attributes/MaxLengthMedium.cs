@@ -13,7 +13,7 @@ namespace brataVik.Attributes
 
         public MaxLengthMedium() : this(250) { }
 
-        public MaxLengthMedium(int length) : base(250)
+        public MaxLengthMedium(int length) : base(length)
         {
 
         }

@@ -89,6 +89,7 @@ namespace brataVik.Constants
             public const string TargetHost = "target_host";
             public const string DeviceToken = "device_token";
             public const string UserPin = "user_pin";
+            public const string PinFailedAttempts = "pin_failed_attempts";
         }
 
         /// <summary>

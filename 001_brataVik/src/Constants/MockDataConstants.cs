@@ -28,8 +28,8 @@ namespace brataVik.Constants
         }
 
         /// <summary>
-        /// Sets Id, first name, last name and user name only; every other Contact member keeps its
-        /// default value.
+        /// Sets Id, first name, last name, user name and title only; every other Contact member keeps
+        /// its default value.
         /// </summary>
         private static Contact CreateContact(Guid id, string firstname, string lastname, string username, string title = null )
         {
@@ -38,7 +38,8 @@ namespace brataVik.Constants
                 Id = id,
                 FirstName = firstname,
                 LastName = lastname,
-                UserName = username
+                UserName = username,
+                Title = title
             };
         }
 

@@ -189,10 +189,10 @@ namespace brataVik.Services
 
             // Applied after the absolute prefix, giving
             // "/FlyoutMenuPage/NavigationPage/RoomsPage"; a relative root page gives
-            // "/FlyoutMenuPageRoomsPage", with no slash between them.
+            // "/FlyoutMenuPage/RoomsPage".
             if (prependLeftNavigation)
             {
-                route = "/" + nameof(FlyoutMenuPage) + route;
+                route = "/" + nameof(FlyoutMenuPage) + (isAbsoluteNavigation ? string.Empty : "/") + route;
             }
 
             var navigationResult = await _navigationService.NavigateAsync(route, navigationParameters);

@@ -46,8 +46,6 @@ public class ChatCommandService : IChatCommandService
             var hashCode = responseData.GetEnumerableHashCode();
             if (hashCode != _commandsHashCode)
             {
-                _commandsHashCode = hashCode;
-
                 // Everything is removed before inserting so commands dropped on the server
                 // disappear locally.
                 await _chatCommandRepository.RemoveAllAsync();
@@ -58,6 +56,8 @@ public class ChatCommandService : IChatCommandService
                     Description = x.CommandDescription
                 });
                 await _chatCommandRepository.InsertRangeAsync(newCommands);
+                // Kept only once the table holds the new list, so a failed rewrite is retried.
+                _commandsHashCode = hashCode;
                 // The table is read back after the insert so callers get stored entities rather
                 // than the mapped response objects.
                 return await _chatCommandRepository.GetAllAsync();

@@ -33,7 +33,7 @@ namespace brataVik.Services
 
             // Skips the insert when a message with this Id is already stored, so re-adding the
             // same message leaves a single row.
-            if (await _chatMessageRepository.CountAsync(x => x.Id == chatMessage.Id) != 1)
+            if (await _chatMessageRepository.CountAsync(x => x.Id == chatMessage.Id) == 0)
             {
                 await _chatMessageRepository.InsertAsync(chatMessage);
             }

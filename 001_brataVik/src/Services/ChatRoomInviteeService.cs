@@ -35,13 +35,11 @@ namespace brataVik.Services
             }
         }
 
-        public void Remove(ChatRoomInvitee chatRoomInvitee)
+        public async Task Remove(ChatRoomInvitee chatRoomInvitee)
         {
             Ensure.That(chatRoomInvitee, nameof(chatRoomInvitee)).IsNotNull();
 
-            // The returned task is not awaited, so this method returns before the removal finishes
-            // and its exceptions are not observed here.
-            _chatRoomInviteeRepository.RemoveAsync(chatRoomInvitee);
+            await _chatRoomInviteeRepository.RemoveAsync(chatRoomInvitee);
         }
 
         public async Task RemoveAllByChatRoomIdAsync(Guid chatRoomId)

@@ -57,6 +57,11 @@ namespace brataVik.Services
         private readonly bool _enableTracing;
 
         /// <summary>
+        /// Whether the drop-and-recreate recovery has run
+        /// </summary>
+        private bool _hasRecreatedTables;
+
+        /// <summary>
         /// Returns the connection for execution or builds one if it doesn't exit yet
         /// </summary>
         /// <value>The connection.</value>
@@ -124,13 +129,14 @@ namespace brataVik.Services
                     {
                         ErrorManagementService.LogException(_logger, ex, LogLevel.Warning);
                         _logger.LogWarning($"Failed to create tables due to '{ex.Message}' Checking for recovery options...");
-                        if (_isTestOrDebug)
+                        if (_isTestOrDebug && !_hasRecreatedTables)
                         {
                             _logger.LogInformation("Dropping and re-creating tables.");
                             // In Development a failed table drops every model table, losing all
-                            // local data, then rebuilds them all by recursion. After that the
-                            // outer loop continues with the remaining types against tables that
-                            // now exist.
+                            // local data, then rebuilds them all by recursion, once: a table that
+                            // fails again is only logged. After that the outer loop continues with
+                            // the remaining types against tables that now exist.
+                            _hasRecreatedTables = true;
                             await DropAllTables();
                             await CreateTablesAsync();
                         }
@@ -413,7 +419,7 @@ namespace brataVik.Services
         /// <param name="modelType">The model Type.</param>
         /// <param name="action">The action.</param>
         /// <returns>The result of the action.</returns>
-        private T ExecuteWithDebugTimer<T>(string functionName, Type modelType, Func<T> action)
+        private async Task<T> ExecuteWithDebugTimer<T>(string functionName, Type modelType, Func<Task<T>> action)
         {
             // Timing needs both Debug logging and the DatabaseDebugTracing setting. Otherwise the
             // action runs with no extra work.
@@ -422,16 +428,15 @@ namespace brataVik.Services
                 _logger.LogDebug($"Entering into {functionName} for {modelType?.Name ?? "unknown model type"}");
                 var sw = new Stopwatch();
                 sw.Start();
-                // The async actions return a Task here, so the elapsed time covers starting the
-                // call and getting the Task back.
-                var result = action();
+                // The action is awaited, so the elapsed time covers the whole database operation.
+                var result = await action();
                 sw.Stop();
                 _logger.LogDebug(string.Format("Finished {0} for {1} in {2} ms", functionName, modelType?.Name ?? "unknown model type", sw.ElapsedMilliseconds));
                 return result;
             }
             else
             {
-                return action();
+                return await action();
             }
         }
     }

@@ -90,10 +90,8 @@ namespace brataVik.Services
             }
             catch (Exception e)
             {
-                HandleSecureStorageFailure(e).
-                    ConfigureAwait(false).
-                    GetAwaiter().
-                    GetResult();
+                // Not waited for: the dialog needs the main thread, which may be the one calling.
+                _ = HandleSecureStorageFailure(e);
 
                 throw;
             }
@@ -111,10 +109,8 @@ namespace brataVik.Services
             }
             catch (Exception e)
             {
-                HandleSecureStorageFailure(e).
-                    ConfigureAwait(false).
-                    GetAwaiter().
-                    GetResult();
+                // Not waited for: the dialog needs the main thread, which may be the one calling.
+                _ = HandleSecureStorageFailure(e);
 
                 throw;
             }

@@ -107,6 +107,7 @@ namespace brataVik.Services
         /// </summary>
         public void InitiateLogin()
         {
+            _secureStorageService.Remove(AppConstants.SecureStorage.PinFailedAttempts);
             StopInactivityTimer();
             _sessionSettings = null;
             SetSessionState(UserSessionStateType.LoggedOut);

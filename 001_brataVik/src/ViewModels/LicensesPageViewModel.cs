@@ -5,17 +5,24 @@ using System.Reflection;
 using System.Threading.Tasks;
 using brataVik.DTO;
 using brataVik.Services.Interfaces;
+using Xamarin.Essentials;
 
 namespace brataVik.ViewModels
 {
 	public class LicensesPageViewModel : BaseViewModel
 	{
-		public List<LicenseItem> LicensesText { get; set; } = new List<LicenseItem>();
+		private List<LicenseItem> _licensesText = new List<LicenseItem>();
+
+		public List<LicenseItem> LicensesText
+		{
+			get => _licensesText;
+			set => SetProperty(ref _licensesText, value);
+		}
 
 		public LicensesPageViewModel(IAppNavigationService appNavigationService) : base(appNavigationService)
 		{
-			// Loading starts on a background task and is not awaited, so LicensesText may still be
-			// filling when the page first binds to it.
+			// Loading starts on a background task and is not awaited; the page binds to an empty
+			// list until the loaded one replaces it.
 			Task.Run(LoadContent);
 		}
 
@@ -33,6 +40,7 @@ namespace brataVik.ViewModels
 			// Splitting on '\n' alone leaves a trailing '\r' on each line when the file has CRLF
 			// endings.
 			var lines = text.Split('\n');
+			var licensesText = new List<LicenseItem>();
 			for (var index = 0; index < lines.Length; index++)
 			{
 				var lineItem = new LicenseItem()
@@ -41,8 +49,10 @@ namespace brataVik.ViewModels
 					IsFirst = index == 0,
 					IsSecond = index == 2
 				};
-				LicensesText.Add(lineItem);
+				licensesText.Add(lineItem);
 			}
+
+			await MainThread.InvokeOnMainThreadAsync(() => LicensesText = licensesText);
 		}
 	}
 }

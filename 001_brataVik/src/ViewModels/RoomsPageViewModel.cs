@@ -46,7 +46,12 @@ namespace brataVik.ViewModels
 			// result instead.
 			NavigateToMessagesPageCommand = new Command<ChatRoom>(async chatRoom => await ChatRoomSelected(chatRoom.Id));
 			SearchChatRoomsCommand = new Command<CancellationToken>(async cancellationToken => await SearchChatRooms(cancellationToken));
-			SelectChatRoomCommand = new Command(async () => await ChatRoomSelected(SelectedChatRoom.ChatRoomId));
+			// The "No results" entry carries no room id and opens nothing.
+			SelectChatRoomCommand = new Command(async () =>
+			{
+				if (SelectedChatRoom.ChatRoomId != Guid.Empty)
+					await ChatRoomSelected(SelectedChatRoom.ChatRoomId);
+			});
 			Title = "Messages";
 		}
 
@@ -408,7 +413,7 @@ namespace brataVik.ViewModels
 						Title = c.room.Title,
 						ChatRoomId = c.room.Id,
 						SearchResultDisplay = c.associatedIdSet.FirstOrDefault(id =>
-							id.Contains(caseDetail, StringComparison.OrdinalIgnoreCase))
+							id != null && id.Contains(caseDetail, StringComparison.OrdinalIgnoreCase))
 					}));
 				}
 			}

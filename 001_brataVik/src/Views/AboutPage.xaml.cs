@@ -149,6 +149,7 @@ namespace brataVik.Views
             var valueLabel = new Label();
             valueLabel.SetBinding(Label.TextProperty, valuePath);
             valueLabel.Style = valueStyle;
+            Grid.SetColumn(valueLabel, 1);
 
             var grid = new Grid {
                 ColumnDefinitions = {

@@ -12,7 +12,7 @@ namespace brataVik.Services.Interfaces
     {
         Task AddAsync(ChatRoomInvitee chatRoomInvitee);
 
-        void Remove(ChatRoomInvitee chatRoomInvitee);
+        Task Remove(ChatRoomInvitee chatRoomInvitee);
 
         Task RemoveAllByChatRoomIdAsync(Guid chatRoomId);
 

@@ -131,9 +131,10 @@ namespace brataVik.ViewModels.CreateChat
                 // input shows nothing.
                 ShowNoResultsMessage = MatchingCases.Count == 0 && SearchQuery is not null && SearchQuery.Length >= 4;
             }
-            else
+            // A refused session (the logout under way) brings no error text, and no dialog.
+            else if (ErrorMessages?.FirstOrDefault() is string error)
             {
-                await _dialogService.ShowErrorAsync("Error", ErrorMessages.FirstOrDefault(), "OK");
+                await _dialogService.ShowErrorAsync("Error", error, "OK");
             }
 
             IsBusy = false;

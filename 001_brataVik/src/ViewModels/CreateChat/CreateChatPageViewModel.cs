@@ -131,10 +131,11 @@ namespace brataVik.ViewModels.CreateChat
                         await AppNavigationService.ResetStackAndNavigateToAsync<MessagesPage, ChatRoomNavigationData>("RoomsPage", new ChatRoomNavigationData { RoomId = roomId });
                     }
                 }
-                else
+                // Shows only the first error message; a refused session (the logout under way)
+                // brings none, and no dialog.
+                else if (ErrorMessages?.FirstOrDefault() is string error)
                 {
-                    // Shows only the first error message; it is null when the list is empty.
-                    await _dialogService.ShowErrorAsync("Error", ErrorMessages.FirstOrDefault(),
+                    await _dialogService.ShowErrorAsync("Error", error,
                         "OK");
                 }
             }

@@ -171,7 +171,7 @@ namespace brataVik.ViewModels.EditChat
             if (!IsError)
             {
                 var toRemove = await _chatRoomInviteeService.GetAsync(CurrentRoom.Id, invitee);
-                _chatRoomInviteeService.Remove(toRemove);
+                await _chatRoomInviteeService.Remove(toRemove);
 
                 await base.RemoveSelectedInvitee(invitee);
             }

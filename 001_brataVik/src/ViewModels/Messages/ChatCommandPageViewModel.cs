@@ -94,7 +94,12 @@ namespace brataVik.ViewModels.Messages
             SearchChatCommandsCommand = new Command<CancellationToken>(async (cancellationToken) => await
                 SearchChatCommands(cancellationToken));
 
-            SelectMatchingChatCommand = new Command(async () => await OnDaldanexCommandSelected(SelectedMatchingChatCommand.CommandId));
+            // The "No results" row carries an empty id and selects nothing.
+            SelectMatchingChatCommand = new Command(async () =>
+            {
+                if (SelectedMatchingChatCommand.CommandId != Guid.Empty)
+                    await OnDaldanexCommandSelected(SelectedMatchingChatCommand.CommandId);
+            });
 
         }
 
@@ -162,8 +167,8 @@ namespace brataVik.ViewModels.Messages
             }
             else
             {
-                // With no matches, a placeholder row is added with an empty id; choosing it fails
-                // the IsNotDefault check in OnDaldanexCommandSelected.
+                // With no matches, a placeholder row is added with an empty id; choosing it does
+                // nothing.
                 this.MatchingChatCommands.Add(new ChatCommandSearchResult { CommandId = Guid.Empty, SearchResultDisplay = "No results for " + this.SearchQuery });
             }
         }

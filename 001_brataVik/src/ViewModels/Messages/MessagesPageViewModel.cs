@@ -242,7 +242,11 @@ namespace brataVik.ViewModels.Messages
         {
             // The last local message Id is the point from which the service fetches newer
             // messages; a null Id is passed when the list is empty.
-            var latestMessageId = Messages?.LastOrDefault()?.Id;
+            Guid? latestMessageId;
+            lock (MessagesCollectionLock)
+            {
+                latestMessageId = Messages?.LastOrDefault()?.Id;
+            }
 
             var currentRoomId = CurrentRoom?.Id;
 

@@ -10,6 +10,7 @@ using brataVik.Views.RegistrationLogin;
 using Xamarin.Forms;
 using brataVik.Validation;
 using System.Threading.Tasks;
+using System.Linq;
 
 namespace brataVik.ViewModels.RegistrationLogin
 {
@@ -66,6 +67,7 @@ namespace brataVik.ViewModels.RegistrationLogin
         }
 
         private readonly IAuthenticationService _authenticationService;
+        private readonly IDialogService _dialogService;
 
         public Command SubmitForgotPasswordCommand { get; }
 
@@ -76,9 +78,10 @@ namespace brataVik.ViewModels.RegistrationLogin
         public Command ValidateCountryCommand { get; set; }
         #endregion
 
-        public ForgotPasswordPageViewModel(IAuthenticationService authenticationService, IAppNavigationService appNavigationService) : base(appNavigationService)
+        public ForgotPasswordPageViewModel(IAuthenticationService authenticationService, IAppNavigationService appNavigationService, IDialogService dialogService) : base(appNavigationService)
         {
             _authenticationService = EnsureArg.IsNotNull(authenticationService, nameof(authenticationService));
+            _dialogService = EnsureArg.IsNotNull(dialogService, nameof(dialogService));
 
             // Views bind to this to list the Country enum values as choices.
             CountryType = typeof(Country);
@@ -92,8 +95,8 @@ namespace brataVik.ViewModels.RegistrationLogin
         }
 
         /// <summary>
-        /// IsBusy is cleared at the end only when the awaited calls complete; an exception from the
-        /// reset request or navigation leaves it true.
+        /// A failed request, such as one that found no connection, stays on this page with the
+        /// error.
         /// </summary>
         private async Task RequestPasswordReset()
         {
@@ -111,16 +114,23 @@ namespace brataVik.ViewModels.RegistrationLogin
                 // EnumItem.Value holds the boxed enum value, so this cast needs the country picker
                 // to be filled from the Country enum.
                 Country country = (Country)Country.Value.Value;
-                await _authenticationService.RequestPasswordReset(_username.Value, country);
+                HandleResponse(await _authenticationService.RequestPasswordReset(_username.Value, country));
 
-                ConfirmationPageNavigationData confirmationData = new ConfirmationPageNavigationData
+                if (!IsError)
                 {
-                    Username = _username.Value,
-                    Country = country,
-                    PageType = ConfirmationPageType.ForgotPassword
-                };
+                    ConfirmationPageNavigationData confirmationData = new ConfirmationPageNavigationData
+                    {
+                        Username = _username.Value,
+                        Country = country,
+                        PageType = ConfirmationPageType.ForgotPassword
+                    };
 
-                await AppNavigationService.NavigateToAsync<ConfirmationPage, ConfirmationPageNavigationData>(confirmationData);
+                    await AppNavigationService.NavigateToAsync<ConfirmationPage, ConfirmationPageNavigationData>(confirmationData);
+                }
+                else if (ErrorMessages?.FirstOrDefault() is string error)
+                {
+                    await _dialogService.ShowErrorAsync("Error", error, "OK");
+                }
             }
 
             IsBusy = false;

@@ -317,10 +317,10 @@ namespace brataVik.ViewModels.RegistrationLogin
                 }
             }
 
-            // Compares against the bundled resource of the same name; download happens only when a
-            // bundled logo exists and its hash differs from the server's.
+            // Compares against the bundled resource of the same name; download happens when no
+            // logo is bundled or the bundled one's hash differs from the server's.
             string blankHostLogoFileHash = StringHelpers.ComputeFileHash("brataVik.Images.Logos." + hostLogoFileName, true);
-            if (!string.IsNullOrEmpty(blankHostLogoFileHash) && !blankHostLogoFileHash.Equals(targetHostClientAccess.LogoHash, StringComparison.OrdinalIgnoreCase))
+            if (string.IsNullOrEmpty(blankHostLogoFileHash) || !blankHostLogoFileHash.Equals(targetHostClientAccess.LogoHash, StringComparison.OrdinalIgnoreCase))
             {
                 await _downloadService.DownloadLatestLogoFromS3(targetHostClientAccess.HostId.ToString());
             }

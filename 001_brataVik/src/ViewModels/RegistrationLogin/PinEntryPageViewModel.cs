@@ -4,6 +4,7 @@ using EnsureThat;
 using Xamarin.Forms;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using brataVik.Constants;
 using brataVik.DTO;
 using brataVik.Enum;
 using brataVik.Services;
@@ -100,6 +101,7 @@ namespace brataVik.ViewModels.RegistrationLogin
             }
             if (verificationResult)
             {
+                _secureStorageService.Remove(AppConstants.SecureStorage.PinFailedAttempts);
                 await _sessionManager.StartTrackSession();
                 await NavigateToAppropriatePage();
             }
@@ -108,9 +110,11 @@ namespace brataVik.ViewModels.RegistrationLogin
                 CurrentFilledPassword.Clear();
                 await UpdateVisual_Pin();
                 PinMismatchedLabelVisibility = true;
-                // The counter lives only in this instance, so a new view model starts again at
-                // zero.
+                // The counter is kept in secure storage, so a restart or a new view model goes on
+                // from the failures before it; a login with the password starts it again.
+                int.TryParse(await _secureStorageService.Get(AppConstants.SecureStorage.PinFailedAttempts), out _attempts);
                 _attempts++;
+                await _secureStorageService.Set(AppConstants.SecureStorage.PinFailedAttempts, _attempts.ToString());
 
                 // Equality rather than greater-or-equal: the logout fires exactly on the fifth
                 // failure.

@@ -196,8 +196,6 @@ namespace brataVik.ViewModels.RegistrationLogin
             IsValid = Validate();
             AppCenter.SetUserId(Username);
 
-            // When validation fails IsBusy stays true, and it is never reset on the success or
-            // error branches either.
             if (IsValid)
             {
                 var registerUserRequestData = new RegisterUserRequestData()
@@ -246,6 +244,8 @@ namespace brataVik.ViewModels.RegistrationLogin
                     await _dialogService.ShowErrorAsync("Error", ErrorMessages.FirstOrDefault(), "OK");
                 }
             }
+
+            IsBusy = false;
         }
 
         private async Task NavigateToLoginPage()
