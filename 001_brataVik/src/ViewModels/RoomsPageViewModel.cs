@@ -301,6 +301,12 @@ namespace brataVik.ViewModels
 			var associatedCases = await SearchForMatchingAssociatedCases(SearchQuery);
 			searchResult.AddRange(associatedCases);
 
+			// A newer search has started meanwhile and owns the results.
+			if (cancellationToken.IsCancellationRequested)
+			{
+				return;
+			}
+
 			if (searchResult.Any())
 			{
 				// Every result carries the query it matched so the view can highlight it.

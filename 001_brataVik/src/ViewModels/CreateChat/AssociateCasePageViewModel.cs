@@ -96,6 +96,7 @@ namespace brataVik.ViewModels.CreateChat
             SearchTooBroad = false;
             ShowNoResultsMessage = false;
             TotalCaseCountNotDisplayed = 0;
+            IsBusy = false;
 
             if(cancellationToken.IsCancellationRequested)
                 return;
