@@ -230,14 +230,14 @@ namespace brataVik.Droid
                 {
                     var action = intent.GetStringExtra("action");
                     var identifier = intent.GetStringExtra("identifier");
-                    var chatroomid = intent.GetStringExtra("chatroomid");
-                    var chatRoomunreadCount = intent.GetStringExtra("unreadchatroom");
+                    var chatRoomId = intent.GetStringExtra("chatroomid");
+                    var chatRoomUnreadCount = intent.GetStringExtra("unreadchatroom");
 
                     if (!string.IsNullOrEmpty(action) &&
                         PushNotificationActionService.ActionMappings.TryGetValue(action, out var pushNotificationActionType) &&
                         Guid.TryParse(identifier, out Guid target) &&
-                        Guid.TryParse(chatroomid, out Guid chatroom) &&
-                        int.TryParse(chatRoomunreadCount, out int unreadCount))
+                        Guid.TryParse(chatRoomId, out Guid chatroom) &&
+                        int.TryParse(chatRoomUnreadCount, out int unreadCount))
                     {
                         var pushNotificationActionData = new DTO.PushNotificationData
                         {

@@ -40,8 +40,8 @@ namespace brataVik.Droid.PlatformServices
 
                 // Ids fall in 1 to 9999, so 0 stays the unread-count alert's; two alerts can still
                 // collide and one replaces the other.
-                var randomizedNotification = new Random(); //Pull some randomization for cases where notification id 0 is already in use
-                var randomizedNotificationId = randomizedNotification.Next(1, 10000);
+                var random = new Random(); //Pull some randomization for cases where notification id 0 is already in use
+                var randomizedNotificationId = random.Next(1, 10000);
 
                 // The alert's id is its request code, so each alert keeps a PendingIntent of its own
                 // with the extras of its own push.

@@ -14,13 +14,13 @@ namespace brataVik.Droid.PlatformServices
     public class PushNotificationFirebaseMessagingService : FirebaseMessagingService
     {
         private INotificationRegistrationService _notificationRegistrationService;
-        private IDeviceRegistrationService _deviceInstallationService;
+        private IDeviceRegistrationService _deviceRegistrationService;
         private IPushNotificationActionService _notificationActionService;
         private ILocalNotificationService _localNotificationService;
         private INotificationRegistrationService NotificationRegistrationService
             => _notificationRegistrationService ?? (_notificationRegistrationService = GetService.Resolve<INotificationRegistrationService>());
         private IDeviceRegistrationService DeviceRegistrationService
-            => _deviceInstallationService ?? (_deviceInstallationService = GetService.Resolve<IDeviceRegistrationService>());
+            => _deviceRegistrationService ?? (_deviceRegistrationService = GetService.Resolve<IDeviceRegistrationService>());
         private IPushNotificationActionService NotificationActionService
             => _notificationActionService ?? (_notificationActionService = GetService.Resolve<IPushNotificationActionService>());
         private ILocalNotificationService LocalNotificationService
@@ -48,15 +48,15 @@ namespace brataVik.Droid.PlatformServices
             // All four keys must be present; if any is missing, the push is ignored with no alert.
             if (message.Data.TryGetValue("action", out var action)
                 && message.Data.TryGetValue("identifier", out var identifier)
-                && message.Data.TryGetValue("chatroomid", out var data)
-                && message.Data.TryGetValue("unreadchatroom", out var unreadmessagecount))
+                && message.Data.TryGetValue("chatroomid", out var chatRoomId)
+                && message.Data.TryGetValue("unreadchatroom", out var chatRoomUnreadCount))
             {
                 // The identifier must parse as a Guid, but the string form is what gets passed on.
                 if (string.IsNullOrEmpty(action) ||
                     !PushNotificationActionService.ActionMappings.TryGetValue(action, out var pushNotificationAction) ||
                     !Guid.TryParse(identifier, out var messageId) ||
-                    !Guid.TryParse(data, out var roomId) ||
-                    !int.TryParse(unreadmessagecount, out var unreadMessageCount))
+                    !Guid.TryParse(chatRoomId, out var roomId) ||
+                    !int.TryParse(chatRoomUnreadCount, out var unreadMessageCount))
                 {
                     return;
                 }
@@ -67,7 +67,7 @@ namespace brataVik.Droid.PlatformServices
 
                 if (shouldTrigger)
                 {
-                    var pakcageData = new DTO.PushNotificationData
+                    var pushNotificationData = new DTO.PushNotificationData
                     {
                         ActionType = pushNotificationAction,
                         TargetIdentifier = identifier,
@@ -75,7 +75,7 @@ namespace brataVik.Droid.PlatformServices
                         ChatRoomUnreadMessageCount = unreadMessageCount
                     };
 
-                    await NotificationActionService.TriggerSystemAction(pakcageData);
+                    await NotificationActionService.TriggerSystemAction(pushNotificationData);
                     // Runs only after the system action has finished, so the alert appears after
                     // that work is done.
                     LocalNotificationService.SendNewMessageLocalNotification(message);
