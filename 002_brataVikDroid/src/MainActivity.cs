@@ -284,7 +284,7 @@ namespace brataVik.Droid
                                                NotificationImportance notificationImportance)
         {
             // Channels exist only from API level 26; older devices post without one.
-            if ((int)Build.VERSION.SdkInt < 26)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.O)
             {
                 // Notification channels are supported starting from Android 8.0 (Oreo)
                 return;

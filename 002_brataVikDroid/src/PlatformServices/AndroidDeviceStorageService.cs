@@ -14,8 +14,7 @@ namespace brataVik.Droid.PlatformServices
         {
             // Measures the volume that holds the app's personal folder, not external storage.
             StatFs stat = new StatFs(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal));
-            var bytesAvailable = stat.BlockSizeLong * stat.AvailableBlocksLong;
-            return bytesAvailable;
+            return stat.BlockSizeLong * stat.AvailableBlocksLong;
         }
     }
 }
