@@ -25,6 +25,7 @@ using brataVik.Views.CreateChat;
 using brataVik.Views.EditChat;
 using brataVik.Views.Messages;
 using brataVik.Views.RegistrationLogin;
+using brataVik.Constants;
 using CarouselPage = brataVik.Views.RegistrationLogin.CarouselPage;
 
 namespace brataVik
@@ -69,7 +70,7 @@ namespace brataVik
 
             // Reads the activity time saved in the application properties. If the key is missing,
             // TryGetValue yields false and the app starts a new session on the carousel.
-            var isInSessionProps = Current.Properties.TryGetValue("LastKnownAppActivityTime", out var lastKnownAppActivity);
+            var isInSessionProps = Current.Properties.TryGetValue(AppConstants.ApplicationProperties.LastKnownAppActivityTime, out var lastKnownAppActivity);
             var lastKnownAppActivityTime = lastKnownAppActivity as DateTime? ?? DateTime.MinValue;
 
             if (isInSessionProps)
@@ -90,7 +91,7 @@ namespace brataVik
                 if ((lastKnownAppActivityTime > DateTime.MinValue) && DateTime.Now.Subtract(lastKnownAppActivityTime) < TimeSpan.FromMinutes(delay))
                 {
                     // in delay period
-                    var target_host = await GetService.Resolve<ISecureStorageService>().Get("target_host");
+                    var target_host = await GetService.Resolve<ISecureStorageService>().Get(AppConstants.SecureStorage.TargetHost);
 
                     // A null or empty target host sends the user to host selection instead of the
                     // rooms page.
@@ -222,7 +223,7 @@ namespace brataVik
                 s.AddLogging(loggingBuilder =>
                     loggingBuilder.AddSerilog(dispose: true));
 
-                s.AddHttpClient("hub", client =>
+                s.AddHttpClient(HubConstants.Api.HttpClientName, client =>
                 {
                     client.Timeout = TimeSpan
                         .FromSeconds(30);
@@ -262,7 +263,7 @@ namespace brataVik
             base.OnSleep();
             // The session state is stored as an int so it can be saved in the application
             // properties.
-            Current.Properties["UserSessionState"] = (int)GetService.Resolve<SessionManager>().CurrentSessionStateType;
+            Current.Properties[AppConstants.ApplicationProperties.UserSessionState] = (int)GetService.Resolve<SessionManager>().CurrentSessionStateType;
             await Current.SavePropertiesAsync();
 
             // The lifecycle service is resolved lazily on first use and is only called on iOS.

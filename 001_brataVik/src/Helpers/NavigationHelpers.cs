@@ -10,6 +10,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using brataVik.Constants;
 
 namespace brataVik.Helpers
 {
@@ -77,7 +78,7 @@ namespace brataVik.Helpers
 
                 // The Logout message is sent whether or not navigation happened, so listeners
                 // always see the reason, which may be null.
-                MessagingCenter.Send(sender, "Logout", logoutReason);
+                MessagingCenter.Send(sender, AppConstants.MessagingCenter.LogoutMessage, logoutReason);
             }
         }
 
@@ -94,7 +95,7 @@ namespace brataVik.Helpers
             Ensure.That(hostEnvironment, nameof(hostEnvironment)).IsNotNull();
 
             // switch to chatroom's host / environment.
-            await secureStorageService.Set("target_host", Newtonsoft.Json.JsonConvert.SerializeObject(hostEnvironment));
+            await secureStorageService.Set(AppConstants.SecureStorage.TargetHost, Newtonsoft.Json.JsonConvert.SerializeObject(hostEnvironment));
             // The host is stored in secure storage before the flyout and navigation switch to it,
             // so the rooms page reads the new host when it loads.
             await flyoutMenuService.SetHost(hostEnvironment);
@@ -135,7 +136,7 @@ namespace brataVik.Helpers
                 }
 
                 // switch to chatroom's host / environment.
-                await secureStorageService.Set("target_host", Newtonsoft.Json.JsonConvert.SerializeObject(hostEnvironment));
+                await secureStorageService.Set(AppConstants.SecureStorage.TargetHost, Newtonsoft.Json.JsonConvert.SerializeObject(hostEnvironment));
                 // The stack is rebuilt as rooms page then messages page, so back navigation from
                 // the room lands on that host's room list.
                 await flyoutMenuService.SetHost(hostEnvironment);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using brataVik.Constants;
 
 namespace brataVik.Models
 {
@@ -16,7 +17,7 @@ namespace brataVik.Models
         /// <summary>
         /// Gets the group name.
         /// </summary>
-        public string GroupName => this.GroupDate.ToString("dddd, MMMM dd");
+        public string GroupName => this.GroupDate.ToString(ChatConstants.GroupDateFormat);
 
         /// <summary>
         /// Function used to generate an individual room group.

@@ -3,6 +3,7 @@ using EnsureThat;
 using brataVik.Services.Interfaces;
 using Microsoft.AppCenter.Analytics;
 using Xamarin.Essentials;
+using brataVik.Constants;
 
 namespace brataVik.Services
 {
@@ -22,15 +23,15 @@ namespace brataVik.Services
         public async Task TrackMemoryPressure()
         {
             // The user name comes from secure storage and is sent as whatever that call returns.
-            var userName = await _secureStorageService.Get("user_name");
+            var userName = await _secureStorageService.Get(AppConstants.SecureStorage.Username);
             var properties = new System.Collections.Generic.Dictionary<string, string>
             {
-                { "UserName", userName },
-                { "Device", DeviceInfo.Model },
-                { "OS Version", DeviceInfo.VersionString }
+                { AppConstants.AppCenterEvents.Parameters.UserName, userName },
+                { AppConstants.AppCenterEvents.Parameters.Device, DeviceInfo.Model },
+                { AppConstants.AppCenterEvents.Parameters.OsVersion, DeviceInfo.VersionString }
             };
 
-            Analytics.TrackEvent("Memory Pressure", properties);
+            Analytics.TrackEvent(AppConstants.AppCenterEvents.MemoryPressure, properties);
         }
     }
 }

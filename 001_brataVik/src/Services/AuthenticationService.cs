@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 using EnsureThat;
+using brataVik.Constants;
 using Essential.Interfaces;
 using brataVik.DTO.Hub.Response;
 using brataVik.Enum;
@@ -49,10 +50,10 @@ public class AuthenticationService : IAuthenticationService
         EnsureArg.IsNotNullOrEmpty(password, nameof(password));
         Ensure.That(country, nameof(country)).IsNotDefault();
 
-        _logger.LogInformation("Entered into function '{0}'", nameof(Authenticate));
+        _logger.LogInformation(LoggingConstants.FunctionEntry, nameof(Authenticate));
         // The country is saved before the server call, so a failed sign-in still leaves the chosen
         // country in preferences.
-        Preferences.Set("country", country.ToString());
+        Preferences.Set(AppConstants.UserPreferences.Country, country.ToString());
 
         var authenticationResult = await _hubApiService.AuthenticateUser(username, password);
 
@@ -66,12 +67,12 @@ public class AuthenticationService : IAuthenticationService
                 // A missing or unparsable stored id leaves previousUserId as Guid.Empty, so the
                 // first sign-in on a device always counts as a different user and clears local
                 // data.
-                var previousUserIdStr = await _secureStorageService.Get("user_id");
+                var previousUserIdStr = await _secureStorageService.Get(AppConstants.SecureStorage.UserId);
                 Guid.TryParse(previousUserIdStr, out var previousUserId);
 
                 // The login time is kept in the Forms application properties and saved at once so
                 // it survives the app being closed.
-                Xamarin.Forms.Application.Current.Properties["login_time"] = _dateTimeService.GetLocalNow().ToString();
+                Xamarin.Forms.Application.Current.Properties[AppConstants.ApplicationProperties.LoginTime] = _dateTimeService.GetLocalNow().ToString();
                 await Xamarin.Forms.Application.Current.SavePropertiesAsync();
 
                 // Reset the preferences (remove stored data) if the user is new
@@ -98,7 +99,7 @@ public class AuthenticationService : IAuthenticationService
 
     public async Task<Contact> GetLoggedInUser()
     {
-        _logger.LogInformation("Entered into function '{0}'", nameof(GetLoggedInUser));
+        _logger.LogInformation(LoggingConstants.FunctionEntry, nameof(GetLoggedInUser));
         var userId = await GetLoggedInUserId();
         // When no contact record exists, a placeholder with "?" names and the stored user name is
         // returned but not saved.
@@ -122,7 +123,7 @@ public class AuthenticationService : IAuthenticationService
 
     public async Task<Guid> GetLoggedInUserId()
     {
-        var storedUserId = await _secureStorageService.Get("user_id");
+        var storedUserId = await _secureStorageService.Get(AppConstants.SecureStorage.UserId);
         // An empty or missing id gives Guid.Empty; a stored value that is not a Guid makes
         // Guid.Parse throw.
         return !string.IsNullOrEmpty(storedUserId) ? Guid.Parse(storedUserId) : Guid.Empty;
@@ -130,7 +131,7 @@ public class AuthenticationService : IAuthenticationService
 
     private async Task<string> GetLoggedInUsername()
     {
-        return await _secureStorageService.Get("user_name");
+        return await _secureStorageService.Get(AppConstants.SecureStorage.Username);
     }
 
     public async Task<ApiResponseData<EmptyData>> RequestPasswordReset(string username, Country country)
@@ -138,8 +139,8 @@ public class AuthenticationService : IAuthenticationService
         EnsureArg.IsNotNullOrEmpty(username, nameof(username));
         Ensure.That(country, nameof(country)).IsNotDefault();
 
-        _logger.LogInformation("Entered into function '{0}'", nameof(RequestPasswordReset));
-        Preferences.Set("country", country.ToString());
+        _logger.LogInformation(LoggingConstants.FunctionEntry, nameof(RequestPasswordReset));
+        Preferences.Set(AppConstants.UserPreferences.Country, country.ToString());
 
         return await _hubApiService.RequestPasswordReset(username);
     }
@@ -149,7 +150,7 @@ public class AuthenticationService : IAuthenticationService
     /// </summary>
     public async Task<ApiResponseData<EmptyData>> ResetPassword(string username, string verificationCode, string password, string verifyPassword)
     {
-        _logger.LogInformation("Entered into function '{0}'", nameof(ResetPassword));
+        _logger.LogInformation(LoggingConstants.FunctionEntry, nameof(ResetPassword));
 
         return await _hubApiService.ResetPasswordNewPassword(username, verificationCode, password, verifyPassword);
     }
@@ -162,9 +163,9 @@ public class AuthenticationService : IAuthenticationService
         // finish.
         await Task.WhenAll(new List<Task>
         {
-            _secureStorageService.Set("user_id", authenticationResult.UserId.ToString()),
-            _secureStorageService.Set("user_token", authenticationResult.TokenValue),
-            _secureStorageService.Set("user_name", authenticationResult.EmailAddress)
+            _secureStorageService.Set(AppConstants.SecureStorage.UserId, authenticationResult.UserId.ToString()),
+            _secureStorageService.Set(AppConstants.SecureStorage.UserToken, authenticationResult.TokenValue),
+            _secureStorageService.Set(AppConstants.SecureStorage.Username, authenticationResult.EmailAddress)
         });
 
         var contact = await _contactService.GetAsync(authenticationResult.UserId);

@@ -10,6 +10,7 @@ using brataVik.Models;
 using brataVik.Services.Interfaces;
 using Microsoft.Extensions.Logging;
 using MvvmHelpers;
+using brataVik.Constants;
 
 namespace brataVik.Services
 {
@@ -78,7 +79,7 @@ namespace brataVik.Services
                             }
 
                             // sleep for 5 seconds
-                            var sleepFor = refreshStartedOn.AddSeconds(5) - DateTime.Now;
+                            var sleepFor = refreshStartedOn.AddSeconds(AppConstants.SyncInterval.MessagesRefreshIntervalSeconds) - DateTime.Now;
                             if (sleepFor > TimeSpan.Zero)
                             {
                                 await Task.Delay(sleepFor, cancellationToken);
@@ -148,7 +149,7 @@ namespace brataVik.Services
             else
             {
                 // An invalid room is recognised only by this exact error text from the hub.
-                apiResult.IsInvalidChatRoom = result.Errors.Contains("Invalid chat room.");
+                apiResult.IsInvalidChatRoom = result.Errors.Contains(HubConstants.ApiErrors.InvalidChatRoom);
             }
             return apiResult;
         }

@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using EnsureThat;
+using brataVik.Constants;
 using brataVik.Services.Interfaces;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -23,18 +24,18 @@ namespace brataVik.Services
         /// </summary>
         public void DeleteAppData()
         {
-            _secureStorageService.Remove("user_token");
-            Preferences.Remove("include_training_environments");
+            _secureStorageService.Remove(AppConstants.SecureStorage.UserToken);
+            Preferences.Remove(AppConstants.UserPreferences.IncludeTrainingEnvironments);
 
             DeleteTargetHostEnvironment();
         }
 
         public void DeleteTargetHostEnvironment()
         {
-            _secureStorageService.Remove("target_host");
+            _secureStorageService.Remove(AppConstants.SecureStorage.TargetHost);
             // Resets the training flag in memory only; nothing here saves the application
             // properties.
-            Application.Current.Properties["SiteTypeTraining"] = false;
+            Application.Current.Properties[AppConstants.ApplicationProperties.SiteTypeTraining] = false;
         }
 
         public async Task DeleteLocalDatabaseAsync()

@@ -6,6 +6,7 @@ using brataVik.Services.Interfaces;
 using EnsureThat;
 using Microsoft.Extensions.Logging;
 using Xamarin.Forms;
+using brataVik.Constants;
 
 namespace brataVik.Services
 {
@@ -32,7 +33,7 @@ namespace brataVik.Services
             if (_lastRun == DateTime.MinValue)
             {
                 if (Application.Current.Properties.TryGetValue(
-                        "database_perf_last_on",
+                        AppConstants.ApplicationProperties.DatabasePerformanceLastOn,
                         out var perfLastOn) &&
                     DateTime.TryParse(
                         (string) perfLastOn,
@@ -63,7 +64,7 @@ namespace brataVik.Services
             // Round-trip "O" format with invariant culture so the TryParse above reads it back
             // regardless of device culture.
             Application.Current.Properties[
-                "database_perf_last_on"] =
+                AppConstants.ApplicationProperties.DatabasePerformanceLastOn] =
                     _lastRun.ToString("O", CultureInfo.InvariantCulture);
 
             await Application.Current.SavePropertiesAsync();

@@ -66,7 +66,7 @@ namespace brataVik.Services
                 UserId = contact.Id,
                 UserName = contact.UserName,
                 UserFullName = $"{contact.FirstName} {contact.LastName}",
-                LoginTime = Application.Current.Properties.TryGetValue("login_time", out var time)
+                LoginTime = Application.Current.Properties.TryGetValue(AppConstants.ApplicationProperties.LoginTime, out var time)
                     ? (string) time
                     : _dateTimeService.GetLocalNow().ToString(CultureInfo.CurrentCulture)
             };
@@ -80,7 +80,7 @@ namespace brataVik.Services
         {
             EmailMessage message = new EmailMessage
             {
-                Subject = "brataVik Debug Info",
+                Subject = AppConstants.DebugEmailSubject,
                 Body = JsonConvert.SerializeObject(debugInfo, Formatting.Indented),
                 To = _appSettings.DevEmails.ToList(),
                 Attachments =

@@ -8,6 +8,7 @@ using brataVik.Models;
 using brataVik.Services.Interfaces;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
+using brataVik.Constants;
 
 namespace brataVik.Services
 {
@@ -35,7 +36,7 @@ namespace brataVik.Services
             {
                 // The named "hub" client is used, so any configuration registered under that name
                 // applies to this request.
-                var client = _clientFactory.CreateClient("hub");
+                var client = _clientFactory.CreateClient(HubConstants.Api.HttpClientName);
                 var logoBytes = await client.GetByteArrayAsync(s3FilePath);
            
                 _logger.LogInformation($"S3 file path is {s3FilePath}.");

@@ -3,6 +3,7 @@ using EnsureThat;
 using brataVik.DTO.Navigation;
 using brataVik.Models;
 using brataVik.Services.Interfaces;
+using brataVik.Constants;
 
 namespace brataVik.Services
 {
@@ -83,7 +84,7 @@ namespace brataVik.Services
                 _menuData = new FlyoutMenuData
                 {
                     IsSelectHostPageVisible = await _targetHostEnvironmentService.GetCount() > 1,
-                    IsRoomPageVisible = !string.IsNullOrEmpty(await _secureStorageService.Get("target_host"))
+                    IsRoomPageVisible = !string.IsNullOrEmpty(await _secureStorageService.Get(AppConstants.SecureStorage.TargetHost))
                 };
             }
 

@@ -7,6 +7,7 @@ using brataVik.Services.Interfaces;
 using EnsureThat;
 using System.Threading.Tasks;
 using System.Linq;
+using brataVik.Constants;
 
 namespace brataVik.Services
 {
@@ -42,7 +43,7 @@ namespace brataVik.Services
 
             // Sent through the plain request path, not the targeted one used by the chat room
             // calls.
-            return await _hubClient.SendRequestAsync<AuthenticationRequestData, AuthenticationResponseData>("/v1/bratavik/authenticate", authenticationRequest);
+            return await _hubClient.SendRequestAsync<AuthenticationRequestData, AuthenticationResponseData>(HubConstants.Api.LoginRegistration.Login, authenticationRequest);
         }
 
         /// <summary>
@@ -60,7 +61,7 @@ namespace brataVik.Services
                EmailAddress = emailAddress,
             };
 
-            return await _hubClient.SendRequestAsync<VerifyInvitationRequestData, EmptyData>("/v1/bratavik/users/verifyinviteemail", verifyInvitationRequest);
+            return await _hubClient.SendRequestAsync<VerifyInvitationRequestData, EmptyData>(HubConstants.Api.LoginRegistration.InvitationCheck, verifyInvitationRequest);
         }
 
         /// <summary>
@@ -82,7 +83,7 @@ namespace brataVik.Services
                 EmailAddress = emailAddress,
             };
 
-            return await _hubClient.SendRequestAsync<VerificationCodeRequestData, VerificationCodeResponseData>("/v1/bratavik/users/verifyinvitecode", verificationCodeRequest);
+            return await _hubClient.SendRequestAsync<VerificationCodeRequestData, VerificationCodeResponseData>(HubConstants.Api.LoginRegistration.VerifyInviteCode, verificationCodeRequest);
         }
 
         /// <summary>
@@ -104,7 +105,7 @@ namespace brataVik.Services
                 InviteId = inviteId
             };
 
-            return await _hubClient.SendRequestAsync<ResendVerificationCodeRequestData, EmptyData>("/v1/bratavik/users/resendinvitecode", verificationCodeRequest);
+            return await _hubClient.SendRequestAsync<ResendVerificationCodeRequestData, EmptyData>(HubConstants.Api.LoginRegistration.ResendVerificationCode, verificationCodeRequest);
         }
 
         public async Task<ApiResponseData<GetUsersResponseData>> GetUsers(IEnumerable<Guid> userIds, string targetIdentifier = null)
@@ -122,19 +123,19 @@ namespace brataVik.Services
 
             // When no target identifier is given, the overload without one is called, so an empty
             // string behaves the same as null and never reaches the client as an identifier.
-            return string.IsNullOrEmpty(targetIdentifier) ? await _hubClient.SendTargetedRequestAsync<GetUsersRequestData, GetUsersResponseData>("/v1/bratavik/users/getusers", getUsersRequest) : await _hubClient.SendTargetedRequestAsync<GetUsersRequestData, GetUsersResponseData>("/v1/bratavik/users/getusers", getUsersRequest, targetIdentifier);
+            return string.IsNullOrEmpty(targetIdentifier) ? await _hubClient.SendTargetedRequestAsync<GetUsersRequestData, GetUsersResponseData>(HubConstants.Api.GetUsers, getUsersRequest) : await _hubClient.SendTargetedRequestAsync<GetUsersRequestData, GetUsersResponseData>(HubConstants.Api.GetUsers, getUsersRequest, targetIdentifier);
         }
 
         public async Task<ApiResponseData<ChatRoomsResponseData>> CreateChatRoom(CreateChatRoomRequestData createChatRoomRequestData)
         {
             EnsureArg.IsNotNull(createChatRoomRequestData, nameof(createChatRoomRequestData));
-            return await _hubClient.SendTargetedRequestAsync<CreateChatRoomRequestData, ChatRoomsResponseData>("/v1/bratavik/chatroom/create", createChatRoomRequestData);
+            return await _hubClient.SendTargetedRequestAsync<CreateChatRoomRequestData, ChatRoomsResponseData>(HubConstants.Api.ChatRooms.CreateChatRoom, createChatRoomRequestData);
         }
 
         public async Task<ApiResponseData<DaldanexCaseSearchResponseData>> GetMatchingCases(string searchQuery)
         {
             // Minimum query length
-            if (string.IsNullOrEmpty(searchQuery) || searchQuery.Length < 4)
+            if (string.IsNullOrEmpty(searchQuery) || searchQuery.Length < AppConstants.MinSearchQueryLength)
             {
                 // Queries shorter than four characters, including null and empty, never reach the
                 // hub; the caller gets a null response rather than an ApiResponseData, so callers
@@ -147,13 +148,13 @@ namespace brataVik.Services
                 SearchQuery = searchQuery
             };
 
-            return await _hubClient.SendTargetedRequestAsync<SearchRequestData, DaldanexCaseSearchResponseData>("/v1/bratavik/cases/search", searchRequestData);
+            return await _hubClient.SendTargetedRequestAsync<SearchRequestData, DaldanexCaseSearchResponseData>(HubConstants.Api.Search.CaseSearch, searchRequestData);
         }
 
         public async Task<ApiResponseData<UserSearchResponseData>> GetMatchingContacts(string searchQuery)
         {
             // Minimum query length
-            if (string.IsNullOrEmpty(searchQuery) || searchQuery.Length < 4)
+            if (string.IsNullOrEmpty(searchQuery) || searchQuery.Length < AppConstants.MinSearchQueryLength)
             {
                 // Same four character minimum as case search: a null or empty query, or one of
                 // length 0 to 3, returns null instead of a response object.
@@ -165,7 +166,7 @@ namespace brataVik.Services
                 SearchQuery = searchQuery
             };
 
-            return await _hubClient.SendTargetedRequestAsync<SearchRequestData, UserSearchResponseData>("/v1/bratavik/users/search", searchRequestData);
+            return await _hubClient.SendTargetedRequestAsync<SearchRequestData, UserSearchResponseData>(HubConstants.Api.Search.ContactSearch, searchRequestData);
         }
 
         public async Task<ApiResponseData<ChatRoomsResponseData>> GetAllChatRooms(string targetIdentifier)
@@ -173,13 +174,13 @@ namespace brataVik.Services
             var targetedRequestData = new TargetedRequestData();
             // An empty or null target identifier falls back to the untargeted overload; only a
             // non-empty value is passed through to pick a specific member.
-            return string.IsNullOrEmpty(targetIdentifier) ? await _hubClient.SendTargetedRequestAsync<TargetedRequestData, ChatRoomsResponseData>("/v1/bratavik/chatroom/getall", targetedRequestData) : await _hubClient.SendTargetedRequestAsync<TargetedRequestData, ChatRoomsResponseData>("/v1/bratavik/chatroom/getall", targetedRequestData, targetIdentifier);
+            return string.IsNullOrEmpty(targetIdentifier) ? await _hubClient.SendTargetedRequestAsync<TargetedRequestData, ChatRoomsResponseData>(HubConstants.Api.ChatRooms.GetAllChatRooms, targetedRequestData) : await _hubClient.SendTargetedRequestAsync<TargetedRequestData, ChatRoomsResponseData>(HubConstants.Api.ChatRooms.GetAllChatRooms, targetedRequestData, targetIdentifier);
         }
 
         public async Task<ApiResponseData<EmptyData>> RegisterUser(RegisterUserRequestData registerUser)
         {
             EnsureArg.IsNotNull(registerUser, nameof(registerUser));
-            return await _hubClient.SendRequestAsync<RegisterUserRequestData, EmptyData>("/v1/bratavik/users/registeruser", registerUser);
+            return await _hubClient.SendRequestAsync<RegisterUserRequestData, EmptyData>(HubConstants.Api.LoginRegistration.RegisterUser, registerUser);
         }
 
         public async Task<ApiResponseData<EmptyData>> RequestPasswordReset(string emailAddress)
@@ -191,7 +192,7 @@ namespace brataVik.Services
                EmailAddress = emailAddress
             };
 
-            return await _hubClient.SendRequestAsync<ForgotPasswordRequestData, EmptyData>("/v1/bratavik/users/forgotpassword", forgotPasswordRequest);
+            return await _hubClient.SendRequestAsync<ForgotPasswordRequestData, EmptyData>(HubConstants.Api.LoginRegistration.ForgotPassword, forgotPasswordRequest);
         }
 
         public async Task<ApiResponseData<VerificationCodeResponseData>> VerifyPasswordResetCode(string verificationCode, string emailAddress)
@@ -206,7 +207,7 @@ namespace brataVik.Services
                 EmailAddress = emailAddress
             };
 
-            return await _hubClient.SendRequestAsync<VerifyPasswordCodeRequestData, VerificationCodeResponseData>("/v1/bratavik/users/verifypasswordcode", verificationCodeRequest);
+            return await _hubClient.SendRequestAsync<VerifyPasswordCodeRequestData, VerificationCodeResponseData>(HubConstants.Api.LoginRegistration.ResetPasswordVerifyCode, verificationCodeRequest);
         }
 
         public async Task<ApiResponseData<EmptyData>> ResetPasswordNewPassword(string username, string verificationCode, string password, string verifyPassword)
@@ -226,7 +227,7 @@ namespace brataVik.Services
                 VerifyPassword = verifyPassword
             };
 
-            return await _hubClient.SendRequestAsync<ResetPasswordNewPasswordRequestData, EmptyData>("/v1/bratavik/users/resetpassword", verificationCodeRequest);
+            return await _hubClient.SendRequestAsync<ResetPasswordNewPasswordRequestData, EmptyData>(HubConstants.Api.LoginRegistration.ResetPassword, verificationCodeRequest);
         }
 
         public async Task<ApiResponseData<EmptyData>> ValidateEmailDomain(string emailAddress)
@@ -238,7 +239,7 @@ namespace brataVik.Services
             // The request takes a list of addresses, but this method always sends exactly one.
             var validateEmailRequestData = new ValidateEmailRequestData { EmailAddresses = new string[] { emailAddress } };
 
-            return await _hubClient.SendTargetedRequestAsync<ValidateEmailRequestData, EmptyData>("/v1/bratavik/chatroom/ValidateEmailDomain", validateEmailRequestData);
+            return await _hubClient.SendTargetedRequestAsync<ValidateEmailRequestData, EmptyData>(HubConstants.Api.ChatRooms.ValidateEmailDomain, validateEmailRequestData);
         }
         /// <summary>
         /// Gets the messages in a chat room, new messages are retrieved if the optional latestMessageId parameter is provided.
@@ -263,7 +264,7 @@ namespace brataVik.Services
 
             // Both branches hit the same endpoint with the same body; the only difference is
             // whether a target identifier is passed, and an empty string counts as absent.
-            return string.IsNullOrEmpty(targetIdentifier) ? await _hubClient.SendTargetedRequestAsync<GetMessagesRequestData, MessagesResponseData>("/v1/bratavik/chatroom/getmessages", getMessagesRequest) : await _hubClient.SendTargetedRequestAsync<GetMessagesRequestData, MessagesResponseData>("/v1/bratavik/chatroom/getmessages", getMessagesRequest, targetIdentifier);
+            return string.IsNullOrEmpty(targetIdentifier) ? await _hubClient.SendTargetedRequestAsync<GetMessagesRequestData, MessagesResponseData>(HubConstants.Api.ChatRooms.GetMessages, getMessagesRequest) : await _hubClient.SendTargetedRequestAsync<GetMessagesRequestData, MessagesResponseData>(HubConstants.Api.ChatRooms.GetMessages, getMessagesRequest, targetIdentifier);
         }
 
         /// <summary>
@@ -287,13 +288,13 @@ namespace brataVik.Services
                 Message = message
             };
 
-            return await _hubClient.SendTargetedRequestAsync<AddMessageRequestData, MessagesResponseData>("/v1/bratavik/chatroom/addmessage", addMessageRequest);
+            return await _hubClient.SendTargetedRequestAsync<AddMessageRequestData, MessagesResponseData>(HubConstants.Api.ChatRooms.AddMessage, addMessageRequest);
         }
 
         public async Task<ApiResponseData<ChatCommandsResponseData>> GetChatCommands()
         {
             var request = new TargetedRequestData();
-            return await _hubClient.SendTargetedRequestAsync<TargetedRequestData, ChatCommandsResponseData>("/v1/bratavik/chatroom/getcommands", request);
+            return await _hubClient.SendTargetedRequestAsync<TargetedRequestData, ChatCommandsResponseData>(HubConstants.Api.ChatRooms.GetDaldanexCommands, request);
         }
 
         public async Task<ApiResponseData<MessagesResponseData>> SendChatCommand(Guid roomId, Guid? latestMessageId, Guid commandId)
@@ -308,7 +309,7 @@ namespace brataVik.Services
                 CommandId = commandId
             };
 
-            return await _hubClient.SendTargetedRequestAsync<SendChatCommandRequestData, MessagesResponseData>("/v1/bratavik/chatroom/executecommand", getMessagesRequest);
+            return await _hubClient.SendTargetedRequestAsync<SendChatCommandRequestData, MessagesResponseData>(HubConstants.Api.ChatRooms.SendDaldanexCommand, getMessagesRequest);
         }
 
         public async Task<ApiResponseData<EmptyData>> UpdateChatRoomTitle(Guid chatRoomId, string title)
@@ -324,7 +325,7 @@ namespace brataVik.Services
                 Title = title
             };
 
-            return await _hubClient.SendTargetedRequestAsync<UpdateChatRoomTitleRequestData, EmptyData>("/v1/bratavik/chatroom/UpdateTitle", request);
+            return await _hubClient.SendTargetedRequestAsync<UpdateChatRoomTitleRequestData, EmptyData>(HubConstants.Api.ChatRooms.UpdateChatRoomTitle, request);
         }
 
         public async Task<ApiResponseData<EmptyData>> AddRegisteredMember(Guid chatRoomId, Guid userId)
@@ -339,7 +340,7 @@ namespace brataVik.Services
                 UserId = userId
             };
 
-            return await _hubClient.SendTargetedRequestAsync<AddChatMemberRequestData, EmptyData>("/v1/bratavik/chatroom/AddRegisteredMember", request);
+            return await _hubClient.SendTargetedRequestAsync<AddChatMemberRequestData, EmptyData>(HubConstants.Api.ChatRooms.AddRegisteredChatMember, request);
         }
 
         public async Task<ApiResponseData<EmptyData>> AddNonRegisteredMember(Guid chatRoomId, string emailAddress)
@@ -354,7 +355,7 @@ namespace brataVik.Services
                 EmailAddress = emailAddress
             };
 
-            return await _hubClient.SendTargetedRequestAsync<AddNonRegisteredChatMemberRequestData, EmptyData>("/v1/bratavik/chatroom/AddNonRegisteredMember", request);
+            return await _hubClient.SendTargetedRequestAsync<AddNonRegisteredChatMemberRequestData, EmptyData>(HubConstants.Api.ChatRooms.AddNonRegisteredChatMember, request);
         }
 
         public async Task<ApiResponseData<EmptyData>> DeleteMember(Guid chatRoomId, Guid? userId, string inviteeEmail)
@@ -375,7 +376,7 @@ namespace brataVik.Services
                 NonUserEmails = nonUserEmails
             };
 
-            return await _hubClient.SendTargetedRequestAsync<DeleteChatMemberRequestData, EmptyData>("/v1/bratavik/chatroom/DeleteMember", request);
+            return await _hubClient.SendTargetedRequestAsync<DeleteChatMemberRequestData, EmptyData>(HubConstants.Api.ChatRooms.DeleteMember, request);
         }
 
         public async Task<ApiResponseData<EmptyData>> RegisterPushNotifications(RegisterPushNotificationRequestData registrationData)
@@ -384,7 +385,7 @@ namespace brataVik.Services
 
             // Registration goes through the non-targeted send, unlike the chat room calls, so it
             // is not directed at a particular member.
-            return await _hubClient.SendNonTargetedRequestAsync<RegisterPushNotificationRequestData, EmptyData>("/v1/bratavik/notification/register", registrationData);
+            return await _hubClient.SendNonTargetedRequestAsync<RegisterPushNotificationRequestData, EmptyData>(HubConstants.Api.PushNotifications.RegisterDevice, registrationData);
         }
 
         public async Task<ApiResponseData<EmptyData>> UnregisterPushNotifications(RegisterPushNotificationRequestData registrationData)
@@ -393,7 +394,7 @@ namespace brataVik.Services
 
             // Uses the same request type and the same non-targeted send as registration; only the
             // endpoint differs.
-            return await _hubClient.SendNonTargetedRequestAsync<RegisterPushNotificationRequestData, EmptyData>("/v1/bratavik/notification/unregister", registrationData);
+            return await _hubClient.SendNonTargetedRequestAsync<RegisterPushNotificationRequestData, EmptyData>(HubConstants.Api.PushNotifications.UnregisterDevice, registrationData);
         }
 
         /// <summary>
@@ -409,7 +410,7 @@ namespace brataVik.Services
 
             var request = new TargetedRequestData();
 
-            return await _hubClient.SendTargetedRequestAsync<TargetedRequestData, UnreadMessageCountResponseData>("/v1/bratavik/chatroom/getunreadcount", request, targetIdentifier);
+            return await _hubClient.SendTargetedRequestAsync<TargetedRequestData, UnreadMessageCountResponseData>(HubConstants.Api.ChatRooms.GetUnreadMessageCount, request, targetIdentifier);
         }
     }
 }

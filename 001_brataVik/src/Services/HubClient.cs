@@ -19,6 +19,7 @@ using
 using Microsoft.Extensions.Options;
 using Newtonsoft.Json;
 using Xamarin.Forms;
+using brataVik.Constants;
 
 namespace brataVik.Services
 {
@@ -101,7 +102,7 @@ namespace brataVik.Services
 
             // A missing or empty stored user token is treated as an expired session, not as an
             // argument error.
-            var userToken = await _secureStorageService.Get("user_token");
+            var userToken = await _secureStorageService.Get(AppConstants.SecureStorage.UserToken);
             if (string.IsNullOrEmpty(userToken))
             {
                 return ForceLogout<TOut>(AutoLogoutType.InvalidSession);
@@ -131,7 +132,7 @@ namespace brataVik.Services
             // adds the identifier again on each call.
             model.TargetIdentifiers.Add(targetHostIdentifier);
 
-            var userToken = await _secureStorageService.Get("user_token");
+            var userToken = await _secureStorageService.Get(AppConstants.SecureStorage.UserToken);
             if (string.IsNullOrEmpty(userToken))
             {
                 return ForceLogout<TOut>(AutoLogoutType.InvalidSession);
@@ -152,7 +153,7 @@ namespace brataVik.Services
             EnsureArg.IsNotNullOrEmpty(targetIdentifier, nameof(targetIdentifier));
 
             model.TargetIdentifiers.Add(targetIdentifier);
-            var userToken = await _secureStorageService.Get("user_token");
+            var userToken = await _secureStorageService.Get(AppConstants.SecureStorage.UserToken);
             if (string.IsNullOrEmpty(userToken))
             {
                 return ForceLogout<TOut>(AutoLogoutType.InvalidSession);
@@ -192,7 +193,7 @@ namespace brataVik.Services
             {
                 // The client comes from the named "hub" registration, so the handlers and timeouts
                 // are whatever that registration sets up.
-                var httpClient = _httpClientFactory.CreateClient("hub");
+                var httpClient = _httpClientFactory.CreateClient(HubConstants.Api.HttpClientName);
                 using var httpResponseMessage = await httpClient.SendAsync(httpRequestMessage);
                 if (httpResponseMessage is not null)
                 {
@@ -225,7 +226,7 @@ namespace brataVik.Services
 
                         // The activity time is stamped only after a successful response that did
                         // not trigger a logout. Failed or rejected calls do not count as activity.
-                        Application.Current.Properties["LastKnownAppActivityTime"] = DateTime.Now;
+                        Application.Current.Properties[AppConstants.ApplicationProperties.LastKnownAppActivityTime] = DateTime.Now;
                         await Application.Current.SavePropertiesAsync();
                         return apiResponseData;
                     }

@@ -1,11 +1,11 @@
 using System;
 using EnsureThat;
+using brataVik.Constants;
 using brataVik.Enum;
 using brataVik.Helpers;
 using brataVik.Models;
 using brataVik.Services.Interfaces;
-using
- Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using Xamarin.Essentials;
 using Country = brataVik.Enum.Country;
@@ -36,7 +36,7 @@ namespace brataVik.Services
         {
             // The country comes from preferences set for the login session. With none set, no
             // request can be built.
-            var countryCode = Preferences.Get("country", null);
+            var countryCode = Preferences.Get(AppConstants.UserPreferences.Country, null);
 
             if (string.IsNullOrEmpty(countryCode))
             {

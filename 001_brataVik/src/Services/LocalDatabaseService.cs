@@ -109,7 +109,7 @@ namespace brataVik.Services
         /// </summary>
         public async Task CreateTablesAsync()
         {
-            _logger.LogInformation("Entered into function '{0}'", nameof(CreateTablesAsync));
+            _logger.LogInformation(LoggingConstants.FunctionEntry, nameof(CreateTablesAsync));
             // The flag is static, so tables are created once per process, not once per instance.
             if (!_isDbInitialized)
             {
@@ -154,7 +154,7 @@ namespace brataVik.Services
         /// </summary>
         public async Task DeleteAllDataAsync()
         {
-            _logger.LogInformation("Entered into function '{0}'", nameof(DeleteAllDataAsync));
+            _logger.LogInformation(LoggingConstants.FunctionEntry, nameof(DeleteAllDataAsync));
             // Mappings come from the model types, so only tables for the current models are
             // emptied; the tables themselves remain.
             foreach (TableMapping map in GetModelTypes().Select(type => new TableMapping(type)))
@@ -168,7 +168,7 @@ namespace brataVik.Services
         /// </summary>
         public async Task DropAllTables()
         {
-            _logger.LogInformation("Entered into function '{0}'", nameof(DropAllTables));
+            _logger.LogInformation(LoggingConstants.FunctionEntry, nameof(DropAllTables));
             foreach (TableMapping map in GetModelTypes().Select(type => new TableMapping(type)))
             {
                 await Connection.DropTableAsync(map);

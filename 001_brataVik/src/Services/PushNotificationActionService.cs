@@ -1,4 +1,5 @@
 using EnsureThat;
+using brataVik.Constants;
 using brataVik.DTO;
 using brataVik.Helpers;
 using brataVik.Models;
@@ -328,7 +329,7 @@ namespace brataVik.Services
         /// <returns>A <see cref="Task{bool}"/> that evaluates to the result of the operation.</returns>
         private async Task<bool> RunTaskWithCancellation(Task<bool> task)
         {
-            using (var cancellationTokenSource = new CancellationTokenSource(10000))
+            using (var cancellationTokenSource = new CancellationTokenSource(AppConstants.MaxLoadingIndicatorDurationMilliseconds))
             {
                 var taskCompletionSource = new TaskCompletionSource<bool>();
 

@@ -1,4 +1,5 @@
 using EnsureThat;
+using brataVik.Constants;
 using brataVik.DTO.Hub.Request;
 using brataVik.DTO.Hub.Response;
 using brataVik.Enum;
@@ -48,9 +49,9 @@ namespace brataVik.Services
         /// <returns>A <see cref="Task"/> representing the result of the asynchronous operation.</returns>
         public async Task<ApiResponseData<EmptyData>> VerifyUserInvitation(string username, Country country)
         {
-            _logger.LogInformation("Entered into function '{0}'", nameof(VerifyUserInvitation));
+            _logger.LogInformation(LoggingConstants.FunctionEntry, nameof(VerifyUserInvitation));
 
-            Preferences.Set("country", country.ToString());
+            Preferences.Set(AppConstants.UserPreferences.Country, country.ToString());
 
             return await _apiService.VerifyInvitation(username);
         }
@@ -63,7 +64,7 @@ namespace brataVik.Services
         /// <returns>A <see cref="Task"/> representing the result of the asynchronous operation.</returns>
         public async Task<ApiResponseData<EmptyData>> ResendVerificationCode(string username, Guid inviteId)
         {
-            _logger.LogInformation("Entered into function '{0}'", nameof(ResendVerificationCode));
+            _logger.LogInformation(LoggingConstants.FunctionEntry, nameof(ResendVerificationCode));
 
             return await _apiService.ResendVerificationCode(username, inviteId);
         }
@@ -83,9 +84,9 @@ namespace brataVik.Services
             EnsureArg.IsNotDefault(verificationMode, nameof(verificationMode));
             EnsureArg.IsNotDefault(country, nameof(country));
 
-            _logger.LogInformation("Entered into function '{0}'", nameof (ValidateVerificationCode));
+            _logger.LogInformation(LoggingConstants.FunctionEntry, nameof (ValidateVerificationCode));
 
-            Preferences.Set("country", country.ToString());
+            Preferences.Set(AppConstants.UserPreferences.Country, country.ToString());
 
             return await CheckVerificationCode(verificationCode, emailAddress, verificationMode);
         }
@@ -114,7 +115,7 @@ namespace brataVik.Services
         /// <returns>A <see cref="Task"/> representing the result of the asynchronous operation.</returns>
         public async Task<ApiResponseData<EmptyData>> RegisterUser(RegisterUserRequestData registerUserData)
         {
-            _logger.LogInformation("Entered into function '{0}'", nameof(RegisterUser));
+            _logger.LogInformation(LoggingConstants.FunctionEntry, nameof(RegisterUser));
 
             return await _apiService.RegisterUser(registerUserData);
         }

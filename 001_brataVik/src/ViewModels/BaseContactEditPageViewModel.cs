@@ -10,6 +10,7 @@ using brataVik.Helpers;
 using brataVik.Models;
 using brataVik.Services.Interfaces;
 using Xamarin.Forms;
+using brataVik.Constants;
 
 namespace brataVik.ViewModels
 {
@@ -137,7 +138,7 @@ namespace brataVik.ViewModels
             {
                 // The "no results" message needs a query of at least 4 characters, so short
                 // partial input does not show it.
-                ShowNoSearchResultsMessage = SearchQuery != null && SearchQuery.Length >= 4 && (results == null || !results.Any());
+                ShowNoSearchResultsMessage = SearchQuery != null && SearchQuery.Length >= AppConstants.MinSearchQueryLength && (results == null || !results.Any());
             }
         }
 
@@ -220,7 +221,7 @@ namespace brataVik.ViewModels
 
             // The comparisons below ignore case, so a known address typed in different letter case
             // is also refused.
-            var currentUserName = await SecureStorageService.Get("user_name");
+            var currentUserName = await SecureStorageService.Get(AppConstants.SecureStorage.Username);
             if (Invitees.Any(x => x.Equals(emailAddress, StringComparison.OrdinalIgnoreCase)) ||
                 Contacts.Any(x => x.UserName.Equals(emailAddress, StringComparison.OrdinalIgnoreCase)) ||
                 currentUserName.Equals(emailAddress, StringComparison.OrdinalIgnoreCase))

@@ -9,6 +9,7 @@ using Prism.AppModel;
 using Prism.Mvvm;
 using Prism.Navigation;
 using Xamarin.Forms;
+using brataVik.Constants;
 
 namespace brataVik.ViewModels
 {
@@ -78,14 +79,14 @@ namespace brataVik.ViewModels
         {
             // Unsubscribing when leaving the page means only the page being shown handles an auto
             // logout.
-            MessagingCenter.Unsubscribe<object, string>(this, "AutoLogout");
+            MessagingCenter.Unsubscribe<object, string>(this, AppConstants.MessagingCenter.AutoLogoutMessage);
         }
 
         public virtual void OnNavigatedTo(INavigationParameters parameters)
         {
             // The message payload is the error text handed to the logout; the logout is marshalled
             // to the main thread because the sender may be on any thread.
-            MessagingCenter.Subscribe<object, string>(this, "AutoLogout", (sender, error) =>
+            MessagingCenter.Subscribe<object, string>(this, AppConstants.MessagingCenter.AutoLogoutMessage, (sender, error) =>
             {
                 DeviceHelper.InvokeAsyncOnMainThread(async () =>
                 {
@@ -96,7 +97,7 @@ namespace brataVik.ViewModels
 
         public virtual void Destroy()
         {
-            MessagingCenter.Unsubscribe<object, string>(this, "AutoLogout");
+            MessagingCenter.Unsubscribe<object, string>(this, AppConstants.MessagingCenter.AutoLogoutMessage);
         }
 
         public virtual void OnAppearing()

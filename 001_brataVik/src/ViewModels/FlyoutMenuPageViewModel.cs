@@ -5,6 +5,7 @@ using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Navigation;
 using Xamarin.Forms;
+using brataVik.Constants;
 
 namespace brataVik.ViewModels
 {
@@ -60,7 +61,7 @@ namespace brataVik.ViewModels
             NavigateCommand = new DelegateCommand<string>(async (string path) => await appNavigationService.ResetStackAndNavigateToAsync(path));
 
             // This subscription is never removed here, so it lasts as long as this instance.
-            MessagingCenter.Subscribe<object>(this, "ClearHost", sender =>
+            MessagingCenter.Subscribe<object>(this, AppConstants.MessagingCenter.ClearHostMessage, sender =>
             {
                 HostName = string.Empty;
                 HostLogoPath = string.Empty;

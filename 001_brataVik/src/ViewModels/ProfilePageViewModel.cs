@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using EnsureThat;
+using brataVik.Constants;
 using brataVik.Helpers;
 using brataVik.Models;
 using brataVik.Services.Interfaces;
@@ -94,12 +95,12 @@ namespace brataVik.ViewModels
 		{
 			// The preference is written before the training-site check so it is stored whether or
 			// not a training host is active.
-			Preferences.Set("include_training_environments", IsEnvironmentSwitchToggled);
+			Preferences.Set(AppConstants.UserPreferences.IncludeTrainingEnvironments, IsEnvironmentSwitchToggled);
 			
 			// This is a fail-safe switch off just in case if the toggle does not successfully register the preference
 			// when toggling off the training sites more than likely the user is not in training site now but UI wise we should switch training 
 			// site off when it us toggled off at profile level first of all
-			if (!IsEnvironmentSwitchToggled && Application.Current.Properties.TryGetValue("SiteTypeTraining", out var siteTypeTraining) && (bool)siteTypeTraining)
+			if (!IsEnvironmentSwitchToggled && Application.Current.Properties.TryGetValue(AppConstants.ApplicationProperties.SiteTypeTraining, out var siteTypeTraining) && (bool)siteTypeTraining)
 			{
 				// Switching off while on a training site clears the stored host, the flyout host
 				// and, through "ClearHost", any listeners, in that order.
@@ -107,7 +108,7 @@ namespace brataVik.ViewModels
 				
 				_flyoutMenuService.UnsetHost();
 
-				MessagingCenter.Send<object>(this, "ClearHost");
+				MessagingCenter.Send<object>(this, AppConstants.MessagingCenter.ClearHostMessage);
 			}
 		}
 
@@ -117,7 +118,7 @@ namespace brataVik.ViewModels
 		/// </summary>
 		public async Task ResetSwitches()
 		{
-			var includeTrainingEnvironments = Preferences.Get("include_training_environments", false);
+			var includeTrainingEnvironments = Preferences.Get(AppConstants.UserPreferences.IncludeTrainingEnvironments, false);
 			var isPinEnabled = await _pinService.IsPinEnabled();
 
 			IsEnvironmentSwitchToggled = includeTrainingEnvironments;

@@ -1,3 +1,4 @@
+using brataVik.Constants;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
@@ -11,7 +12,7 @@ namespace brataVik.Views
 
             // Missing key yields false; a stored non-bool value would throw on the cast, so the
             // key must hold a bool.
-            IsTraining = Xamarin.Forms.Application.Current.Properties.TryGetValue("SiteTypeTraining", out object isTraining) && (bool)isTraining;
+            IsTraining = Xamarin.Forms.Application.Current.Properties.TryGetValue(AppConstants.ApplicationProperties.SiteTypeTraining, out object isTraining) && (bool)isTraining;
             
             // Keeps iOS content inside the safe display area.
             this.On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);

@@ -10,6 +10,7 @@ using brataVik.Services.Interfaces;
 using brataVik.Views.CreateChat;
 using Prism.Navigation;
 using Xamarin.Forms;
+using brataVik.Constants;
 
 namespace brataVik.ViewModels.CreateChat
 {
@@ -130,7 +131,7 @@ namespace brataVik.ViewModels.CreateChat
                 }
                 // "No results" appears only for queries of 4 or more characters, so short partial
                 // input shows nothing.
-                ShowNoResultsMessage = MatchingCases.Count == 0 && SearchQuery is not null && SearchQuery.Length >= 4;
+                ShowNoResultsMessage = MatchingCases.Count == 0 && SearchQuery is not null && SearchQuery.Length >= AppConstants.MinSearchQueryLength;
             }
             // A refused session (the logout under way) brings no error text, and no dialog.
             else if (ErrorMessages?.FirstOrDefault() is string error)

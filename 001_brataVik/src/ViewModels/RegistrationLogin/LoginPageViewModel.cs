@@ -22,6 +22,7 @@ using System.Collections.Generic;
 using System;
 using System.IO;
 using System.Linq;
+using brataVik.Constants;
 
 namespace brataVik.ViewModels.RegistrationLogin
 {
@@ -328,13 +329,13 @@ namespace brataVik.ViewModels.RegistrationLogin
 
         private void SubscribeToSystemMessages()
         {
-            MessagingCenter.Subscribe<object, string>(this, "Logout", async (sender, logoutReason) =>
+            MessagingCenter.Subscribe<object, string>(this, AppConstants.MessagingCenter.LogoutMessage, async (sender, logoutReason) =>
             {
                 if (!string.IsNullOrEmpty(logoutReason))
                 {
                     // A version mismatch gets the update prompt instead of the generic logout
                     // dialog; an empty reason shows nothing.
-                    if (logoutReason.Contains("Incompatible Version", StringComparison.OrdinalIgnoreCase))
+                    if (logoutReason.Contains(HubConstants.ApiErrors.IncompatibleVersion, StringComparison.OrdinalIgnoreCase))
                     {
                         await _dialogService.ShowAppUpdateAsync();
                     }
@@ -349,7 +350,7 @@ namespace brataVik.ViewModels.RegistrationLogin
         public override void Destroy()
         {
             base.Destroy();
-            MessagingCenter.Unsubscribe<object, string>(this, "Logout");
+            MessagingCenter.Unsubscribe<object, string>(this, AppConstants.MessagingCenter.LogoutMessage);
         }
 
         private void SetValidationCommands()

@@ -118,7 +118,7 @@ namespace brataVik.ViewModels.RegistrationLogin
 
                 // Equality rather than greater-or-equal: the logout fires exactly on the fifth
                 // failure.
-                if (_attempts == 5)
+                if (_attempts == AppConstants.PinAuthentication.NumberOfAttemptsAllowed)
                 {
                     _sessionManager.ExecuteAutoLogout(AutoLogoutType.PinInvalidThreshold, "Invalid pin entered. Please sign in with a password.");
                 }
@@ -166,7 +166,7 @@ namespace brataVik.ViewModels.RegistrationLogin
                 {
                     // With no stored hosts, falls back to the last host saved in secure storage as
                     // JSON.
-                    string targetHostAsJson = await _secureStorageService.Get("target_host");
+                    string targetHostAsJson = await _secureStorageService.Get(AppConstants.SecureStorage.TargetHost);
 
                     if (!string.IsNullOrEmpty(targetHostAsJson))
                     {

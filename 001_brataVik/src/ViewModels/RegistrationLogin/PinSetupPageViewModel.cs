@@ -4,6 +4,7 @@ using brataVik.Views;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using brataVik.Constants;
 
 namespace brataVik.ViewModels.RegistrationLogin
 {
@@ -114,7 +115,7 @@ namespace brataVik.ViewModels.RegistrationLogin
 
                     // The check is for equality, so only the fifth mismatch navigates back; the
                     // counter is not reset afterwards.
-                    if (_attempts == 5)
+                    if (_attempts == AppConstants.PinAuthentication.NumberOfAttemptsAllowed)
                     {
                         await _appNavigationService.GoBackAsync();
                     }

@@ -13,6 +13,7 @@ using brataVik.Views.RegistrationLogin;
 using Microsoft.Extensions.Logging;
 using Prism.Navigation;
 using Xamarin.Forms;
+using brataVik.Constants;
 
 namespace brataVik.ViewModels.RegistrationLogin
 {
@@ -142,8 +143,8 @@ namespace brataVik.ViewModels.RegistrationLogin
 
                 // Expiry is spotted by matching the exact server message text; any change in that
                 // wording stops IsExpired from being set.
-                if (ErrorMessages.Contains("This verification code has expired.") ||
-                    ErrorMessages.Contains("Verification Code Expired."))
+                if (ErrorMessages.Contains(HubConstants.ApiErrors.ExpiredRegistrationVerificationCode) ||
+                    ErrorMessages.Contains(HubConstants.ApiErrors.ExpiredResetPasswordVerificationCode))
                 {
                     if (VerificationMode == UserVerificationMode.Register)
                         InviteId = response.Data.Id;
