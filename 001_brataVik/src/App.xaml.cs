@@ -39,7 +39,7 @@ namespace brataVik
             get
             {
                 return
-                    _appLifecycleService ?? (_appLifecycleService = GetService.Resolve<Services.Interfaces.IAppLifecycleService>());
+                    _appLifecycleService ?? (_appLifecycleService = GetService.Resolve<IAppLifecycleService>());
             }
         }
 
@@ -65,7 +65,7 @@ namespace brataVik
 
             var sessionManager = GetService.Resolve<SessionManager>();
             var appSettingsService = GetService.Resolve<IConfigurableAppSettingsService>();
-            var configureAppSetting = appSettingsService.Get();
+            var configurableAppSettings = appSettingsService.Get();
             var appNavigationService = GetService.Resolve<IAppNavigationService>();
 
             // Reads the activity time saved in the application properties. If the key is missing,
@@ -83,7 +83,7 @@ namespace brataVik
             if (isInSessionProps)
             {
                 // session is not expired as a whole
-                int delay = configureAppSetting.PinAutoLogoutDelay;
+                int delay = configurableAppSettings.PinAutoLogoutDelay;
 
                 // A stored time of DateTime.MinValue counts as no activity. With a delay of 5, an
                 // activity 4 minutes ago resumes the session and one 6 minutes ago starts a new
@@ -91,11 +91,11 @@ namespace brataVik
                 if ((lastKnownAppActivityTime > DateTime.MinValue) && DateTime.Now.Subtract(lastKnownAppActivityTime) < TimeSpan.FromMinutes(delay))
                 {
                     // in delay period
-                    var target_host = await GetService.Resolve<ISecureStorageService>().Get(AppConstants.SecureStorage.TargetHost);
+                    var targetHostAsJson = await GetService.Resolve<ISecureStorageService>().Get(AppConstants.SecureStorage.TargetHost);
 
                     // A null or empty target host sends the user to host selection instead of the
                     // rooms page.
-                    if (string.IsNullOrEmpty(target_host))
+                    if (string.IsNullOrEmpty(targetHostAsJson))
                     {
                         await appNavigationService.ResetStackAndNavigateToAsync<SelectHostPage>();
                     }
@@ -250,12 +250,10 @@ namespace brataVik
                 "brataVik.appSettings.json");
             var appsettingsEnv = GetType().GetTypeInfo().Assembly.GetManifestResourceStream(
                 $"brataVik.appSettings.{ environment }.json");
-            IConfiguration Configuration = new ConfigurationBuilder()
+            return new ConfigurationBuilder()
                 .AddJsonStream(appsettingsBase)
                 .AddJsonStream(appsettingsEnv)
                 .Build();
-
-            return Configuration as IConfigurationRoot;
         }
 
         protected override async void OnSleep()
@@ -278,7 +276,7 @@ namespace brataVik
             base.OnResume();
             // Database maintenance finishes before the session check, so the check only starts
             // after that await completes.
-            await GetService.Resolve<Services.Interfaces.IDatabaseMaintenance>().CheckAndPerform();
+            await GetService.Resolve<IDatabaseMaintenance>().CheckAndPerform();
 
             var sessionManager = GetService.Resolve<SessionManager>();
             // A logged-in or PIN-valid session is checked on every resume; it is locked or logged

@@ -75,10 +75,10 @@ namespace brataVik.Services
             Ensure.That(searchQuery).IsNotNullOrWhiteSpace();
 
             // Search all associated cases
-            var allAssocaitedCases = await _associatedCaseRepository.GetAllAsync();
+            var allAssociatedCases = await _associatedCaseRepository.GetAllAsync();
             // Case-insensitive substring match on case, donor or UNOS id; null or empty ids are
             // skipped. E.g. "ab1" matches a CaseId of "XAB12".
-            var result = allAssocaitedCases.Where(x =>
+            var result = allAssociatedCases.Where(x =>
                     (!String.IsNullOrEmpty(x.CaseId) && x.CaseId.Contains(searchQuery, StringComparison.OrdinalIgnoreCase))
                     || (!String.IsNullOrEmpty(x.DonorId) && x.DonorId.Contains(searchQuery, StringComparison.OrdinalIgnoreCase))
                     || (!String.IsNullOrEmpty(x.UnosId) && x.UnosId.Contains(searchQuery, StringComparison.OrdinalIgnoreCase)))

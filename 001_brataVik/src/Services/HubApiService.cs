@@ -116,9 +116,9 @@ namespace brataVik.Services
 
             // Ids are copied one by one into the request's own list; an empty sequence is allowed
             // and sends an empty list, and duplicates are kept.
-            foreach (var user in userIds)
+            foreach (var userId in userIds)
             {
-                getUsersRequest.UserIds.Add(user);
+                getUsersRequest.UserIds.Add(userId);
             }
 
             // When no target identifier is given, the overload without one is called, so an empty
@@ -219,7 +219,7 @@ namespace brataVik.Services
             EnsureArg.IsNotEmptyOrWhiteSpace(password, nameof(password));
             EnsureArg.IsNotEmptyOrWhiteSpace(verifyPassword, nameof(verifyPassword));
 
-            var verificationCodeRequest = new ResetPasswordNewPasswordRequestData
+            var resetPasswordRequest = new ResetPasswordNewPasswordRequestData
             {
                 EmailAddress = username,
                 VerificationCode = verificationCode,
@@ -227,7 +227,7 @@ namespace brataVik.Services
                 VerifyPassword = verifyPassword
             };
 
-            return await _hubClient.SendRequestAsync<ResetPasswordNewPasswordRequestData, EmptyData>(HubConstants.Api.LoginRegistration.ResetPassword, verificationCodeRequest);
+            return await _hubClient.SendRequestAsync<ResetPasswordNewPasswordRequestData, EmptyData>(HubConstants.Api.LoginRegistration.ResetPassword, resetPasswordRequest);
         }
 
         public async Task<ApiResponseData<EmptyData>> ValidateEmailDomain(string emailAddress)
@@ -302,14 +302,14 @@ namespace brataVik.Services
             // Room and command ids must be set; the latest message id may be null.
             EnsureArg.IsNotDefault(roomId, nameof(roomId));
             EnsureArg.IsNotDefault(commandId, nameof(commandId));
-            var getMessagesRequest = new SendChatCommandRequestData
+            var sendChatCommandRequest = new SendChatCommandRequestData
             {
                 ChatRoomId = roomId,
                 LatestMessageId = latestMessageId,
                 CommandId = commandId
             };
 
-            return await _hubClient.SendTargetedRequestAsync<SendChatCommandRequestData, MessagesResponseData>(HubConstants.Api.ChatRooms.SendDaldanexCommand, getMessagesRequest);
+            return await _hubClient.SendTargetedRequestAsync<SendChatCommandRequestData, MessagesResponseData>(HubConstants.Api.ChatRooms.SendDaldanexCommand, sendChatCommandRequest);
         }
 
         public async Task<ApiResponseData<EmptyData>> UpdateChatRoomTitle(Guid chatRoomId, string title)

@@ -14,8 +14,7 @@ using brataVik.Enum;
 using brataVik.Helpers;
 using brataVik.Models;
 using brataVik.Services.Interfaces;
-using
- Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using Newtonsoft.Json;
 using Xamarin.Forms;
@@ -262,8 +261,8 @@ namespace brataVik.Services
         {
             // Logout is started here as a side effect. The caller still gets a failed result
             // carrying the same error text, which can be null when no message was given.
-            var ss = GetService.Resolve<SessionManager>();
-            ss.ExecuteAutoLogout(autoLogoutType, error);
+            var sessionManager = GetService.Resolve<SessionManager>();
+            sessionManager.ExecuteAutoLogout(autoLogoutType, error);
 
             return new ApiResponseData<TOut>
             {

@@ -47,9 +47,9 @@ namespace brataVik.Services
         });
 
         /// <summary>
-        /// The is environment test or debug
+        /// Whether the environment is Development
         /// </summary>
-        private readonly bool _isTestOrDebug;
+        private readonly bool _isDevelopment;
 
         /// <summary>
         /// The enable tracing
@@ -100,7 +100,7 @@ namespace brataVik.Services
             _logger = LoggingHelper.Log();
             // Drop-and-recreate recovery in CreateTablesAsync only happens when the configured
             // environment string matches Development exactly.
-            _isTestOrDebug = appSettings.Value.Environment == EnvironmentType.Development.ToString();
+            _isDevelopment = appSettings.Value.Environment == EnvironmentType.Development.ToString();
             _enableTracing = appSettings.Value.DatabaseDebugTracing;
         }
 
@@ -129,7 +129,7 @@ namespace brataVik.Services
                     {
                         ErrorManagementService.LogException(_logger, ex, LogLevel.Warning);
                         _logger.LogWarning($"Failed to create tables due to '{ex.Message}' Checking for recovery options...");
-                        if (_isTestOrDebug && !_hasRecreatedTables)
+                        if (_isDevelopment && !_hasRecreatedTables)
                         {
                             _logger.LogInformation("Dropping and re-creating tables.");
                             // In Development a failed table drops every model table, losing all
@@ -191,7 +191,7 @@ namespace brataVik.Services
             {
                 // A plain insert, so a row whose primary key already exists raises a constraint
                 // error, which is logged and rethrown.
-                var result = await ExecuteWithDebugTimer(nameof(InsertAsync), typeof(T),
+                await ExecuteWithDebugTimer(nameof(InsertAsync), typeof(T),
                         async () => await Connection.InsertAsync(model));
             }
             catch (Exception ex)
@@ -215,7 +215,7 @@ namespace brataVik.Services
             {
                 // OR REPLACE makes this an upsert: a row with an existing primary key overwrites
                 // the stored one. If the input repeats a key, the last occurrence wins.
-                var result = await ExecuteWithDebugTimer(nameof(InsertRangeAsync), typeof(T),
+                await ExecuteWithDebugTimer(nameof(InsertRangeAsync), typeof(T),
                         async () => await Connection.InsertAllAsync(models, "OR REPLACE"));
             }
             catch (Exception ex)
@@ -237,7 +237,7 @@ namespace brataVik.Services
             try
             {
                 // The row is matched by the model's primary key.
-                var result = await ExecuteWithDebugTimer(nameof(RemoveAsync), typeof(T),
+                await ExecuteWithDebugTimer(nameof(RemoveAsync), typeof(T),
                         async () => await Connection.DeleteAsync(model));
             }
             catch (Exception ex)
@@ -257,7 +257,7 @@ namespace brataVik.Services
             try
             {
                 // This empties only T's table; the table stays.
-                var result = await ExecuteWithDebugTimer(nameof(RemoveAllAsync), typeof(T), async () => await Connection.DeleteAllAsync<T>());
+                await ExecuteWithDebugTimer(nameof(RemoveAllAsync), typeof(T), async () => await Connection.DeleteAllAsync<T>());
             }
             catch (Exception ex)
             {
@@ -279,7 +279,7 @@ namespace brataVik.Services
             {
                 // The row is matched by primary key. A model with no stored row updates nothing
                 // rather than inserting it.
-                var result = await ExecuteWithDebugTimer(nameof(UpdateAsync), typeof(T),
+                await ExecuteWithDebugTimer(nameof(UpdateAsync), typeof(T),
                         async () => await Connection.UpdateAsync(model));
             }
             catch (Exception ex)

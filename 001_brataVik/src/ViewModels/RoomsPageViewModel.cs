@@ -378,9 +378,9 @@ namespace brataVik.ViewModels
 			var chatRoomInviteeService = GetService.Resolve<IChatRoomInviteeService>();
 			var roomIds = (await _chatRoomService.GetAllIdsForTargetHostAsync()).AsQueryable();
 
-			var Invitees =
+			var invitees =
 				await chatRoomInviteeService.SearchByEmailAddressAsync(emailAddress, roomIds);
-			foreach (var invitee in Invitees)
+			foreach (var invitee in invitees)
 			{
 				result.Add(new ChatRoomSearchResult
 				{

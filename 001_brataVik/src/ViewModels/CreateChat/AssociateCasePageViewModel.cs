@@ -52,7 +52,7 @@ namespace brataVik.ViewModels.CreateChat
             set => SetProperty(ref _showNoResultsMessage, value);
         }
 
-        private readonly IHubApiService _iHubApiService;
+        private readonly IHubApiService _hubApiService;
         private readonly IDialogService _dialogService;
 
         private string _searchQuery;
@@ -69,7 +69,7 @@ namespace brataVik.ViewModels.CreateChat
             IDialogService dialogService)
             : base(appNavigationService)
         {
-            _iHubApiService = EnsureArg.IsNotNull(hubApiService, nameof(hubApiService));
+            _hubApiService = EnsureArg.IsNotNull(hubApiService, nameof(hubApiService));
             _dialogService  = EnsureArg.IsNotNull(dialogService, nameof(dialogService));
 
             MatchingCases = new();
@@ -109,7 +109,7 @@ namespace brataVik.ViewModels.CreateChat
 
             IsBusy = true;
 
-            var response = await _iHubApiService.GetMatchingCases(SearchQuery?.TrimEnd());
+            var response = await _hubApiService.GetMatchingCases(SearchQuery?.TrimEnd());
             var responseData = HandleResponse(response);
             
             // Checked again after the await, so a superseded search neither fills results nor

@@ -113,8 +113,8 @@ namespace brataVik.ViewModels.CreateChat
                 // The title is copied into the shared navigation data only here, after validation
                 // passes.
                 ChatRoomCreateData.Title = ChatTitle.Value;
-                var chatRooms = await _chatRoomHubService.CreateChatRoomInHubAsync(ChatRoomCreateData);
-                var responseData = HandleResponse(chatRooms);
+                var response = await _chatRoomHubService.CreateChatRoomInHubAsync(ChatRoomCreateData);
+                var responseData = HandleResponse(response);
                 if (!IsError)
                 {
                     // A success response without any room creates nothing and shows no dialog; the

@@ -404,13 +404,13 @@ namespace brataVik.ViewModels.Messages
         }
 
         // Added to avoid changing collection unexpectedly which would raise an exception
-        private async Task AddNewMessages(IEnumerable<ChatMessage> messages, ChatMessage placeholderMessageId = null)
+        private async Task AddNewMessages(IEnumerable<ChatMessage> messages, ChatMessage placeholderMessage = null)
         {
             EnsureArg.IsNotNull(messages, nameof(messages));
 
             // The placeholder is removed before the server copies are added, so a sent message is
             // never shown twice, once as pending and once as saved.
-            await RemoveTemporaryMessage(placeholderMessageId);
+            await RemoveTemporaryMessage(placeholderMessage);
 
             foreach (var message in messages)
             {

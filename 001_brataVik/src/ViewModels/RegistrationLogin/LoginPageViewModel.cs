@@ -109,7 +109,7 @@ namespace brataVik.ViewModels.RegistrationLogin
             IAppNavigationService appNavigationService,
             IAuthenticationService authenticationService,
             ITargetHostEnvironmentService targetHostEnvironmentService,
-            IChatCommandService chatCommandPageService,
+            IChatCommandService chatCommandService,
             INotificationRegistrationService notificationRegistrationService,
             IDialogService dialogService,
             ISecureStorageService secureStorageService,
@@ -122,7 +122,7 @@ namespace brataVik.ViewModels.RegistrationLogin
             _authenticationService = EnsureArg.IsNotNull(authenticationService, nameof(authenticationService));
 
             _targetHostEnvironmentService = EnsureArg.IsNotNull(targetHostEnvironmentService, nameof(targetHostEnvironmentService));
-            _chatCommandService = EnsureArg.IsNotNull(chatCommandPageService, nameof(chatCommandPageService));
+            _chatCommandService = EnsureArg.IsNotNull(chatCommandService, nameof(chatCommandService));
             _notificationRegistrationService = EnsureArg.IsNotNull(notificationRegistrationService, nameof(notificationRegistrationService));
             _dialogService = EnsureArg.IsNotNull(dialogService, nameof(dialogService));
             _secureStorageService = EnsureArg.IsNotNull(secureStorageService, nameof(secureStorageService));

@@ -228,14 +228,14 @@ namespace brataVik.ViewModels.RegistrationLogin
                     // so a failed registration leaves no local entry.
                     await _contactService.AddAsync(tempContact);
 
-                    var propertyValues = new ConfirmationPageNavigationData()
+                    var confirmationData = new ConfirmationPageNavigationData()
                     {
                         Username = Username,
                         Country = Country,
                         PageType = ConfirmationPageType.Registration
                     };
 
-                    await AppNavigationService.NavigateToAsync<ConfirmationPage, ConfirmationPageNavigationData>(propertyValues);
+                    await AppNavigationService.NavigateToAsync<ConfirmationPage, ConfirmationPageNavigationData>(confirmationData);
                 }
                 else
                 {

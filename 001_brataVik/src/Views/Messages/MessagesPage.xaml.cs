@@ -46,16 +46,16 @@ namespace brataVik.Views.Messages
                         // scrolling; scrolling earlier can land short of the real end.
                         await System.Threading.Tasks.Task.Delay(200);
 
-                        var groupedMessages = context.GroupedMessages?.LastOrDefault();
+                        var lastGroup = context.GroupedMessages?.LastOrDefault();
 
-                        if (groupedMessages != null)
+                        if (lastGroup != null)
                         {
                             // Scrolls to the last item of the last group with the group passed
                             // along, because the grouped CollectionView needs both to locate the
                             // row; End keeps the newest message above the editor.
                             ChatCollectionView.ScrollTo(
-                                groupedMessages.Last(),
-                                groupedMessages,
+                                lastGroup.Last(),
+                                lastGroup,
                                 position: ScrollToPosition.End,
                                 animate: Device.RuntimePlatform == Device.iOS);
                         }
