@@ -31,7 +31,7 @@ namespace brataVik.Helpers
                 return new List<(string, bool)>() { (source, false) };
             }
 
-            var regex = new System.Text.RegularExpressions.Regex(System.Text.RegularExpressions.Regex.Escape(searchText), RegexOptions.IgnoreCase);
+            var regex = new Regex(Regex.Escape(searchText), RegexOptions.IgnoreCase);
             // The capture group makes Regex.Split keep each match as its own item. For example
             // "abcABd" split on "ab" gives "", "ab", "c", "AB", "d", and the empty strings stay in
             // the list.

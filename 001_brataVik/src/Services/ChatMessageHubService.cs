@@ -45,15 +45,15 @@ namespace brataVik.Services
             IChatMessageService chatMessageService,
             IUserHubService userHubService)
         {
-            _chatMessageService = EnsureThat.EnsureArg.IsNotNull(chatMessageService, nameof(chatMessageService));
-            _hubApiService = EnsureThat.EnsureArg.IsNotNull(hubApiService, nameof(hubApiService));
-            _userHubService = EnsureThat.EnsureArg.IsNotNull(userHubService, nameof(userHubService));
+            _chatMessageService = EnsureArg.IsNotNull(chatMessageService, nameof(chatMessageService));
+            _hubApiService = EnsureArg.IsNotNull(hubApiService, nameof(hubApiService));
+            _userHubService = EnsureArg.IsNotNull(userHubService, nameof(userHubService));
         }
 
         public async Task RefreshChatMessagesAsync(Guid roomId, CancellationToken cancellationToken)
         {
             // we need the roomId to keep calling this api
-            EnsureThat.EnsureArg.IsNotDefault(roomId, nameof(roomId));
+            EnsureArg.IsNotDefault(roomId, nameof(roomId));
             var acquired = false;
             try
             {

@@ -26,7 +26,7 @@ namespace brataVik.Services
 
         public async Task CheckAndPerform()
         {
-            LoggingHelper.Log().LogInformation($"Entered CheckAndPerform");
+            LoggingHelper.Log().LogInformation("Entered CheckAndPerform");
 
             // On first call the stored time is read; if it is absent or unparsable, now is
             // recorded instead, so maintenance waits a full 8 hours rather than running at once.

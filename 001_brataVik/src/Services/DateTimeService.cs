@@ -6,7 +6,7 @@ namespace brataVik.Services
     /// <summary>
     /// Wraps the clock behind an interface so callers can substitute a fixed time.
     /// </summary>
-    public  class DateTimeService : IDateTimeService
+    public class DateTimeService : IDateTimeService
     {
         public DateTime GetLocalNow()
         {

@@ -30,7 +30,7 @@ namespace brataVik.Services
         {
             EnsureArg.IsNotNullOrEmpty(hostId, nameof(hostId));
             var fileName = hostId + ".svg";
-            var s3FilePath = $"{"https://" + _appSettings.S3Settings.Bucket}.s3.{_appSettings.S3Settings.Region}.amazonaws.com/{_appSettings.S3Settings.KeyPath}/{fileName}";
+            var s3FilePath = $"https://{_appSettings.S3Settings.Bucket}.s3.{_appSettings.S3Settings.Region}.amazonaws.com/{_appSettings.S3Settings.KeyPath}/{fileName}";
 
             try
             {

@@ -165,7 +165,7 @@ namespace brataVik.Services
 
             // Ensure the current page is either the RoomsPage or MessagesPage tied to the ChatRoomId.
             Page currentPage = PageUtilities.GetCurrentPage(Xamarin.Forms.Application.Current.MainPage);
-            bool isCurrentMessagePage = currentPage is MessagesPage && ((currentPage as MessagesPage).BindingContext as MessagesPageViewModel)?.RoomId == chatRoomId;
+            bool isCurrentMessagePage = currentPage is MessagesPage && (currentPage.BindingContext as MessagesPageViewModel)?.RoomId == chatRoomId;
 
             return !(isTargetHostCurrent && (currentPage is RoomsPage || isCurrentMessagePage));
         }

@@ -121,7 +121,7 @@ namespace brataVik.Services
         /// <summary>
         /// Handles iOS/ Mac Settings sync secure storage failure.
         /// </summary>
-        /// <param name="e">The <see cref="Exception"/> which was encountered whenBrataVik is trying to access secure storage.</param>
+        /// <param name="e">The <see cref="Exception"/> which was encountered when brataVik is trying to access secure storage.</param>
         private async Task HandleSecureStorageFailure(Exception e)
         {
             ErrorManagementService.LogException(_logger, e, LogLevel.Error);

@@ -18,7 +18,7 @@ namespace brataVik.TemplateSelectors
         {
             IncomingTextMessageTemplate = new DataTemplate(typeof(IncomingTextMessageTemplate));
             OutgoingTextMessageTemplate = new DataTemplate(typeof(OutgoingTextMessageTemplate));
-            SystemUserMessageTemplate = new DataTemplate(typeof(Templates.SystemUserMessageTemplate));
+            SystemUserMessageTemplate = new DataTemplate(typeof(SystemUserMessageTemplate));
         }
         protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
         {

@@ -10,8 +10,7 @@ namespace brataVik.Validation
         public string ValidationMessage { get; set; }
         public bool Check(TU value)
         {
-            var isNull = value is null;
-            if (isNull)
+            if (value is null)
             {
                 return false;
             }

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using EnsureThat;
-using brataVik.DTO.Hub.Response;
 using brataVik.DTO.Navigation;
 using brataVik.Models;
 using brataVik.Services.Interfaces;
@@ -77,7 +76,7 @@ namespace brataVik.ViewModels.EditChat
             {
                 var response = await _hubApiService.UpdateChatRoomTitle(CurrentRoom.Id, this.ChatTitle.Value);
 
-                HandleResponse<ApiResponseData<EmptyData>>(response);
+                HandleResponse(response);
 
                 // The local room is updated and the page closed only after the server accepted the
                 // change, so a failed update leaves both untouched.
