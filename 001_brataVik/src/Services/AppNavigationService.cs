@@ -143,7 +143,7 @@ namespace brataVik.Services
                     {
                         // The key strings must match the ones the receiving view models read,
                         // spelling included; change both sides together.
-                        navigationParameters.Add("verficationcodedata", data);
+                        navigationParameters.Add("verificationcodedata", data);
                     }
                 }
                 else if (pageType == typeof(ConfirmationPage))
@@ -164,7 +164,7 @@ namespace brataVik.Services
                 {
                     if (parameter is RegistrationPageNavigationData data)
                     {
-                        navigationParameters.Add("registationdata", data);
+                        navigationParameters.Add("registrationdata", data);
                     }
                 }
             }

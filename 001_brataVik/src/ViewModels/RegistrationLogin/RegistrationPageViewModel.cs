@@ -183,7 +183,7 @@ namespace brataVik.ViewModels.RegistrationLogin
             base.Initialize(parameters);
             // The key must match the one used by the page that navigates here; NavigationData is
             // used without a null check, so a missing entry throws on the next line.
-            NavigationData = parameters.GetValue<RegistrationPageNavigationData>("registationdata");
+            NavigationData = parameters.GetValue<RegistrationPageNavigationData>("registrationdata");
             Username = this.NavigationData.Username;
             Country = this.NavigationData.Country;
         }
