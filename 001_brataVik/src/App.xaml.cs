@@ -17,6 +17,7 @@ using System.Reflection;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using brataVik.Constants;
 using brataVik.Helpers;
 using brataVik.Services;
 using brataVik.Services.Interfaces;
@@ -25,7 +26,6 @@ using brataVik.Views.CreateChat;
 using brataVik.Views.EditChat;
 using brataVik.Views.Messages;
 using brataVik.Views.RegistrationLogin;
-using brataVik.Constants;
 using CarouselPage = brataVik.Views.RegistrationLogin.CarouselPage;
 
 namespace brataVik

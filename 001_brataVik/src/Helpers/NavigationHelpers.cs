@@ -1,4 +1,5 @@
 using EnsureThat;
+using brataVik.Constants;
 using brataVik.Views;
 using brataVik.Services;
 using brataVik.Services.Interfaces;
@@ -10,7 +11,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using brataVik.Constants;
 
 namespace brataVik.Helpers
 {

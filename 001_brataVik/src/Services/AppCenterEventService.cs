@@ -1,9 +1,9 @@
 using System.Threading.Tasks;
 using EnsureThat;
+using brataVik.Constants;
 using brataVik.Services.Interfaces;
 using Microsoft.AppCenter.Analytics;
 using Xamarin.Essentials;
-using brataVik.Constants;
 
 namespace brataVik.Services
 {

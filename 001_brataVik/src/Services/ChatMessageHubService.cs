@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using EnsureThat;
+using brataVik.Constants;
 using brataVik.DTO;
 using brataVik.DTO.Hub.Response;
 using brataVik.Helpers;
@@ -10,7 +11,6 @@ using brataVik.Models;
 using brataVik.Services.Interfaces;
 using Microsoft.Extensions.Logging;
 using MvvmHelpers;
-using brataVik.Constants;
 
 namespace brataVik.Services
 {

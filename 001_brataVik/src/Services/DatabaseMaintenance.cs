@@ -1,12 +1,12 @@
 using System;
 using System.Globalization;
 using System.Threading.Tasks;
+using brataVik.Constants;
 using brataVik.Helpers;
 using brataVik.Services.Interfaces;
 using EnsureThat;
 using Microsoft.Extensions.Logging;
 using Xamarin.Forms;
-using brataVik.Constants;
 
 namespace brataVik.Services
 {

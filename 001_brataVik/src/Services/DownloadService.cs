@@ -3,12 +3,12 @@ using System.IO;
 using System.Net.Http;
 using System.Threading.Tasks;
 using EnsureThat;
+using brataVik.Constants;
 using brataVik.Helpers;
 using brataVik.Models;
 using brataVik.Services.Interfaces;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
-using brataVik.Constants;
 
 namespace brataVik.Services
 {

@@ -1,9 +1,9 @@
 using System.Threading.Tasks;
 using EnsureThat;
+using brataVik.Constants;
 using brataVik.DTO.Navigation;
 using brataVik.Models;
 using brataVik.Services.Interfaces;
-using brataVik.Constants;
 
 namespace brataVik.Services
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using brataVik.Constants;
 using brataVik.DTO.Hub;
 using brataVik.DTO.Hub.Request;
 using brataVik.DTO.Hub.Response;
@@ -7,7 +8,6 @@ using brataVik.Services.Interfaces;
 using EnsureThat;
 using System.Threading.Tasks;
 using System.Linq;
-using brataVik.Constants;
 
 namespace brataVik.Services
 {

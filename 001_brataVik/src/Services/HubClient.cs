@@ -8,6 +8,7 @@ using System.Text;
 using System.Threading.Tasks;
 using EnsureThat;
 using Essential.Interfaces;
+using brataVik.Constants;
 using brataVik.DTO.Hub.Request;
 using brataVik.DTO.Hub.Response;
 using brataVik.Enum;
@@ -18,7 +19,6 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using Newtonsoft.Json;
 using Xamarin.Forms;
-using brataVik.Constants;
 
 namespace brataVik.Services
 {

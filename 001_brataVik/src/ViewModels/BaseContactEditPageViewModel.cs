@@ -5,12 +5,12 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using EnsureThat;
+using brataVik.Constants;
 using brataVik.DTO.Hub.Response;
 using brataVik.Helpers;
 using brataVik.Models;
 using brataVik.Services.Interfaces;
 using Xamarin.Forms;
-using brataVik.Constants;
 
 namespace brataVik.ViewModels
 {

@@ -1,5 +1,6 @@
 using System.Linq;
 using EnsureThat;
+using brataVik.Constants;
 using brataVik.DTO.Hub.Response;
 using brataVik.Extensions;
 using brataVik.Helpers;
@@ -9,7 +10,6 @@ using Prism.AppModel;
 using Prism.Mvvm;
 using Prism.Navigation;
 using Xamarin.Forms;
-using brataVik.Constants;
 
 namespace brataVik.ViewModels
 {

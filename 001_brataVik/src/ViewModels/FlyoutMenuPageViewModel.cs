@@ -1,3 +1,4 @@
+using brataVik.Constants;
 using brataVik.Helpers;
 using brataVik.Services.Interfaces;
 using MvvmHelpers.Commands;
@@ -5,7 +6,6 @@ using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Navigation;
 using Xamarin.Forms;
-using brataVik.Constants;
 
 namespace brataVik.ViewModels
 {

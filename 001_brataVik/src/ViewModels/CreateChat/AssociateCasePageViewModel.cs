@@ -4,13 +4,13 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using EnsureThat;
+using brataVik.Constants;
 using brataVik.DTO.Hub.Response;
 using brataVik.DTO.Navigation;
 using brataVik.Services.Interfaces;
 using brataVik.Views.CreateChat;
 using Prism.Navigation;
 using Xamarin.Forms;
-using brataVik.Constants;
 
 namespace brataVik.ViewModels.CreateChat
 {

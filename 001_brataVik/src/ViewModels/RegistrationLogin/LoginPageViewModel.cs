@@ -1,6 +1,7 @@
 using EnsureThat;
 using Microsoft.Extensions.Logging;
 using Rg.Plugins.Popup.Services;
+using brataVik.Constants;
 using brataVik.DTO;
 using brataVik.DTO.Hub.Request;
 using brataVik.DTO.Hub.Response;
@@ -22,7 +23,6 @@ using System.Collections.Generic;
 using System;
 using System.IO;
 using System.Linq;
-using brataVik.Constants;
 
 namespace brataVik.ViewModels.RegistrationLogin
 {

@@ -1,10 +1,10 @@
 using EnsureThat;
+using brataVik.Constants;
 using brataVik.Services.Interfaces;
 using brataVik.Views;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using brataVik.Constants;
 
 namespace brataVik.ViewModels.RegistrationLogin
 {

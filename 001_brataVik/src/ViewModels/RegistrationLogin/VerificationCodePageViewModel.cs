@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using brataVik.Constants;
 using brataVik.DTO.Navigation;
 using brataVik.Validation;
 using brataVik.ViewModels.RegistrationLogin;
@@ -13,7 +14,6 @@ using brataVik.Views.RegistrationLogin;
 using Microsoft.Extensions.Logging;
 using Prism.Navigation;
 using Xamarin.Forms;
-using brataVik.Constants;
 
 namespace brataVik.ViewModels.RegistrationLogin
 {
