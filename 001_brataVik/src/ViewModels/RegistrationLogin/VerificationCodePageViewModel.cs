@@ -116,7 +116,7 @@ namespace brataVik.ViewModels.RegistrationLogin
         {
             base.Initialize(parameters);
 
-            // The key is spelled "verificationcodedata"; the page that navigates here has to pass
+            // The key is "verificationcodedata"; the page that navigates here has to pass
             // the data under this exact string.
             NavigationData = parameters.GetValue<VerificationPageNavigationData>("verificationcodedata");
             LoginPageButtonLabel = VerificationMode == UserVerificationMode.Register ? "ALREADY REGISTERED?" : "REMEMBERED PASSWORD?";
